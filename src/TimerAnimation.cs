@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>
+/// Receives animation events and forwards them to the gameplay screen.
+/// </summary>
+public class TimerAnimation : MonoBehaviour 
+{
+    [SerializeField]
+    private GameplayScreen m_gameplayScreen = null;
+
+    public void StartTimer()
+    {
+		m_gameplayScreen.StartTimer();
+    }
+
+    public void ShowGameOver()
+    {
+		m_gameplayScreen.EndGame();
+    }
+
+	public void StartCanCancelWarning()
+	{
+		m_gameplayScreen.SetCanCancelWarning(true);
+	}
+
+	public void EndCanCancelWarning()
+	{
+		m_gameplayScreen.SetCanCancelWarning(false);
+	}
+}
