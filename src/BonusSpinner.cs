@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using Core.Utils;
 using Core.Audio;
 using Core.Localisation;
+using Application = UnityEngine.Application;
 
 public class BonusSpinner : MonoBehaviour
 {

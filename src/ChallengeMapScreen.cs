@@ -17,6 +17,7 @@ using Utils;
 using BrataNoUtils;
 using SpillzServerObjects;
 using UnityEngine.SceneManagement;
+using Application = UnityEngine.Application;
 
 public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
 {

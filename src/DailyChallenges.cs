@@ -5,6 +5,7 @@ using Core.Audio;
 using Core.Utils;
 using Evrario.Utils;
 using UnityEngine;
+using Application = UnityEngine.Application;
 
 /// <summary>
 /// Picks one level per day, simulates a ranking from time of day, and stores best daily results.

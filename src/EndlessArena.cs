@@ -9,6 +9,7 @@ using Core.Analytics;
 using UnityEngine;
 using Core.Localisation;
 using Evrario.Utils;
+using Application = UnityEngine.Application;
 
 /// <summary>
 /// Class controlling gameplay logic for an endless arena.

@@ -5,6 +5,7 @@ using EvrarioObjects.GameSettings;
 using Core.Audio;
 using Core.Utils;
 using Core.Platform;
+using Application = UnityEngine.Application;
 
 /// <summary>
 /// Endless game-over screen. It gives XP once per Configure and can offer a rewarded video to

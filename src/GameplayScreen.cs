@@ -16,6 +16,7 @@ using Core.Ads;
 using Core.Facebook;
 using KangaObjects;
 using KangaServer;
+using Application = UnityEngine.Application;
 
 /// <summary>
 /// Screen for one level run. It drives challenge, timed, endless, AR, daily and tutorial play, the

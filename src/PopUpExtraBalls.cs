@@ -6,6 +6,7 @@ using Core.Localisation;
 using Core.Analytics;
 using SpillzServerObjects;
 using System.Collections.Generic;
+using Application = UnityEngine.Application;
 
 /// <summary>
 /// Offers one reward, extra balls or a helper cup, after a rewarded video ad, and reports whether

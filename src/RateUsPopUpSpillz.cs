@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using Core.Utils;
 using Core.Audio;
 using Core.Localisation;
+using Application = UnityEngine.Application;
 
 /// <summary>
 /// Star-rating popup: ratings above the server threshold lead to a store review, others to a

@@ -17,6 +17,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
+using Application = UnityEngine.Application;
 
 /// <summary>
 /// Settings panel. It listens for the system back button only while enabled, and keeps one

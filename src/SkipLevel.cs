@@ -2,6 +2,7 @@ using Core.Ads;
 using Core.Analytics;
 using Core.Utils;
 using UnityEngine;
+using Application = UnityEngine.Application;
 
 /// <summary>
 /// Shows the skip button only after enough fails on the current level, online, outside endless

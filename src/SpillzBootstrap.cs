@@ -15,6 +15,7 @@ using Core.GDPR;
 using Core.Localisation;
 using Kanga;
 using Prefabs.Video;
+using Application = UnityEngine.Application;
 
 public class SpillzBootstrap : MonoSingleton<SpillzBootstrap>
 {

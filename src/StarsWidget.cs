@@ -19,6 +19,7 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
+using Application = UnityEngine.Application;
 
 
 /// <summary>

@@ -16,6 +16,7 @@ using SpillzServerObjects;
 using Kanga;
 using UnityEngine.TextCore;
 using TMPro;
+using Application = UnityEngine.Application;
 
 /// <summary>
 /// Main menu: play modes, AR, settings, no-ads, ranking and cross-promotion.

@@ -13,6 +13,7 @@ using Evrario.Market;
 using Core.Audio;
 using Core.Ads;
 using XPSystemSettings = EvrarioObjects.GameSettings.XPSystemSettings;
+using Application = UnityEngine.Application;
 
 /// <summary>
 /// Screen that reveals one cosmetic reward after a level-up, allows at most one reroll through a

@@ -24,7 +24,7 @@ namespace Core.Utils
         public static void PostImage(string url, byte[] encJpgImage)
         {
             //save image to persistent storage
-            string path = System.IO.Path.Combine(Application.persistentDataPath, DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + ".jpg");
+            string path = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + ".jpg");
             System.IO.File.WriteAllBytes(path, encJpgImage);
             
             //call android function to share the image
