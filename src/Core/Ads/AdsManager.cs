@@ -122,6 +122,26 @@ namespace Core.Ads
 
 		protected override void Init()
 		{
+			m_adsProvider = gameObject.AddComponent<AdsProviderBase>();
+			// The provider's events are static and keep only their first listener, so each one
+			// is routed to whichever AdsManager is current.
+			AdsProviderBase.onInterstitialAdReadyEvent += () => Instance.InterstitialReadyEvent();
+			AdsProviderBase.onInterstitialAdLoadFailedEvent += e => Instance.InterstitialLoadFailedEvent(e);
+			AdsProviderBase.onInterstitialAdShowSucceededEvent += () => Instance.InterstitialShowSuccessEvent();
+			AdsProviderBase.onInterstitialAdShowFailedEvent += e => Instance.InterstitialShowFailEvent(e);
+			AdsProviderBase.onInterstitialAdClickedEvent += () => Instance.InterstitialAdClickedEvent();
+			AdsProviderBase.onInterstitialAdOpenedEvent += () => Instance.InterstitialAdOpenedEvent();
+			AdsProviderBase.onInterstitialAdClosedEvent += u => Instance.InterstitialAdClosedEvent(u);
+			AdsProviderBase.onBannerAdLoadedEvent += () => Instance.BannerAdLoadedEvent();
+			AdsProviderBase.onBannerAdLoadFailedEvent += e => Instance.BannerAdLoadFailedEvent(e);
+			AdsProviderBase.onBannerAdClickedEvent += () => Instance.BannerAdClickedEvent();
+			AdsProviderBase.onBannerAdScreenDismissedEvent += () => Instance.BannerAdScreenDismissedEvent();
+			AdsProviderBase.onRewardedVideoAdOpenedEvent += () => Instance.RewardedVideoAdOpenedEvent();
+			AdsProviderBase.onRewardedVideoAdRewardedEvent += p => Instance.RewardedVideoAdRewardedEvent(p);
+			AdsProviderBase.onRewardedVideoAvailabilityChangedEvent += a => Instance.RewardedVideoAvailabilityChangedEvent(a);
+			AdsProviderBase.onRewardedVideoAdClosedEvent += () => Instance.RewardedVideoAdClosedEvent();
+			AdsProviderBase.onRewardedVideoAdShowFailedEvent += (c, e) => Instance.RewardedVideoAdShowFailedEvent(c, e);
+			AdsProviderBase.onRewardedVideoAdClickedEvent += p => Instance.RewardedVideoClickedEvent(p);
 		}
 				
 
@@ -296,7 +316,7 @@ namespace Core.Ads
 			}
 		}
 
-		public bool CanShowUserRequestedAd(string location)
+		public bool CanShowUserRequestedAd(string location = null)
 		{
 			return true;
 		}

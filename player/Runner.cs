@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>
+    /// Does Unity's part: loads the scene's one root object (SpillzBootstrap with its serialized
+    /// fields), runs frames and passes on what a person does, one command at a time.
+    /// </summary>
+    public class Runner
+    {
+        private readonly TextWriter m_out;
+
+        public Runner(TextWriter output)
+        {
+            m_out = output;
+        }
+
+        public GameObject Root { get; private set; }
+
+        public void Boot(string saveFolder)
+        {
+            Directory.CreateDirectory(saveFolder);
+            EngineHost.Reset(saveFolder);
+            m_out.WriteLine("[Player] save folder " + saveFolder);
+
+            Canvas rootCanvas = new GameObject("RootCanvas").AddComponent<Canvas>();
+            Canvas gameplayCanvas = new GameObject("GameplayCanvas").AddComponent<Canvas>();
+
+            Root = new GameObject("SpillzBootstrap");
+            Root.SetActive(false);
+            SpillzBootstrap bootstrap = Root.AddComponent<SpillzBootstrap>();
+            SetField(bootstrap, "m_rootCanvas", rootCanvas);
+            SetField(bootstrap, "m_gameplayCanvas", gameplayCanvas);
+            SetField(bootstrap, "m_firstScreen", Resources.Load<SplashScreen>("Prefabs/Screens/SplashScreen"));
+            SetField(bootstrap, "m_audioManager", Resources.Load<GameObject>("AudioManager"));
+            SetField(bootstrap, "m_accelControls", Resources.Load<GameObject>("AccelControls"));
+            SetField(bootstrap, "m_themeManager", Resources.Load<GameObject>("InventoryItemThemeManager"));
+            SetField(bootstrap, "m_gdprData", Activator.CreateInstance(FieldOf(bootstrap, "m_gdprData").FieldType));
+            Root.SetActive(true);
+            EngineHost.RunFrames(1);
+        }
+
+        public void Execute(string line)
+        {
+            string text = line.Trim();
+            int hash = text.IndexOf('#');
+            if (hash >= 0)
+            {
+                text = text.Substring(0, hash).Trim();
+            }
+            if (text.Length == 0)
+            {
+                return;
+            }
+
+            string[] parts = text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            m_out.WriteLine("> " + text);
+            switch (parts[0])
+            {
+                case "frames":
+                    EngineHost.RunFrames(int.Parse(parts[1], CultureInfo.InvariantCulture));
+                    break;
+                case "seconds":
+                    EngineHost.RunSeconds(float.Parse(parts[1], CultureInfo.InvariantCulture));
+                    break;
+                case "tap":
+                    EngineHost.PressMouse();
+                    EngineHost.RunFrames(1);
+                    break;
+                case "send":
+                    Send(parts[1], parts[2], parts.Length > 3 ? string.Join(" ", parts.Skip(3)) : null);
+                    break;
+                case "enter":
+                    EngineHost.TriggerEnter2D(Require(parts[1]), Require(parts[2]));
+                    EngineHost.RunFrames(1);
+                    break;
+                case "exit":
+                    EngineHost.TriggerExit2D(Require(parts[1]), Require(parts[2]));
+                    EngineHost.RunFrames(1);
+                    break;
+                case "hit":
+                    EngineHost.CollisionEnter2D(Require(parts[1]), Require(parts[2]));
+                    EngineHost.RunFrames(1);
+                    break;
+                case "tilt":
+                    EngineHost.Acceleration = new Vector3(float.Parse(parts[1], CultureInfo.InvariantCulture), 0f, 0f);
+                    break;
+                case "online":
+                    EngineHost.Online = true;
+                    break;
+                case "offline":
+                    EngineHost.Online = false;
+                    break;
+                case "show":
+                    Show();
+                    break;
+                case "prefs":
+                    Prefs();
+                    break;
+                default:
+                    m_out.WriteLine("[Player] unknown command " + parts[0]);
+                    break;
+            }
+        }
+
+        private void Send(string objectName, string method, string arg)
+        {
+            GameObject target = Require(objectName);
+            if (arg == null)
+            {
+                target.SendMessage(method);
+            }
+            else
+            {
+                target.SendMessage(method, arg);
+            }
+            EngineHost.RunFrames(1);
+        }
+
+        private GameObject Require(string name)
+        {
+            GameObject found = EngineHost.Find(name);
+            if (found == null)
+            {
+                throw new InvalidOperationException("no active object named " + name);
+            }
+            return found;
+        }
+
+        private void Show()
+        {
+            foreach (MonoBehaviour shown in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
+                .Where(b => (b is UI.Screen || b is PopupBase) && b.gameObject.activeInHierarchy))
+            {
+                m_out.WriteLine("[Show] " + shown.GetType().Name + " '" + shown.name + "'");
+                foreach (Text label in shown.GetComponentsInChildren<Text>())
+                {
+                    WriteText(label.name, label.text);
+                }
+                foreach (TMPro.TextMeshProUGUI label in shown.GetComponentsInChildren<TMPro.TextMeshProUGUI>())
+                {
+                    WriteText(label.name, label.text);
+                }
+            }
+        }
+
+        private void WriteText(string name, string text)
+        {
+            if (!string.IsNullOrEmpty(text))
+            {
+                m_out.WriteLine("    " + name + ": " + text);
+            }
+        }
+
+        private void Prefs()
+        {
+            foreach (string file in Directory.GetFiles(UnityEngine.Application.persistentDataPath, "*", SearchOption.AllDirectories).OrderBy(f => f))
+            {
+                m_out.WriteLine("[Prefs] " + Path.GetFileName(file) + ": " + File.ReadAllText(file));
+            }
+        }
+
+        private static FieldInfo FieldOf(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+        }
+
+        private static void SetField(object target, string name, object value)
+        {
+            FieldOf(target, name).SetValue(target, value);
+        }
+    }
+}

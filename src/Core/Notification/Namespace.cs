@@ -1,0 +1,4 @@
+// AdsManager imports Core.Notification (GAPS slip 5); the notification code is in Core.Notifications.
+namespace Core.Notification
+{
+}

@@ -1,0 +1,7 @@
+namespace EvrarioObjects
+{
+    public class Player
+    {
+        public string objectID;
+    }
+}

@@ -1,0 +1,6 @@
+namespace Kanga
+{
+    public class KangaEvents : Evrario.Utils.EvrarioEvents
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace KangaObjects
+{
+    public class HighScoreObject
+    {
+        public int score;
+        public string name;
+    }
+}

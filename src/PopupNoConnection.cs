@@ -1,0 +1,6 @@
+/// <summary>
+/// "No internet" notice; its button calls Close.
+/// </summary>
+public class PopupNoConnection : PopupBase
+{
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace SpillzServerObjects
+{
+    [Serializable]
+    public class SpillzWorld
+    {
+        public int levelUpperBound;
+    }
+}

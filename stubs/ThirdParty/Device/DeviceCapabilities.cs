@@ -1,0 +1,29 @@
+// Stands in for the phone's AR support and its camera-permission dialog.
+namespace Device
+{
+    /// <summary>
+    /// Answers as a device without AR whose camera permission was never asked; a run or a test sets
+    /// ArSupported / GrantsCamera for a device that has them.
+    /// </summary>
+    public static class DeviceCapabilities
+    {
+        public static bool ArSupported;
+
+        /// <summary>
+        /// What the person answers when the camera permission dialog is shown.
+        /// </summary>
+        public static bool GrantsCamera;
+
+        /// <summary>
+        /// Null until the dialog has been answered.
+        /// </summary>
+        public static bool? CameraGranted;
+
+        public static bool RequestCamera()
+        {
+            CameraGranted = GrantsCamera;
+            System.Console.WriteLine("[Device] camera permission " + (GrantsCamera ? "granted" : "denied"));
+            return GrantsCamera;
+        }
+    }
+}

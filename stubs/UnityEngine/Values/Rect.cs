@@ -1,0 +1,25 @@
+// Stands in for Unity's engine: UnityEngine.Rect.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+
+        public Rect(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+
+        public Vector2 size => new Vector2(width, height);
+        public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
+    }
+}

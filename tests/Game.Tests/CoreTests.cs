@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Core.Audio;
+using Core.Localisation;
+using Core.Utils;
+using UnityEngine;
+using Xunit;
+using Application = UnityEngine.Application;
+
+namespace Game.Tests
+{
+    [Collection("Engine")]
+    public class CoreTests
+    {
+        private static string NewFolder()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "core-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        [Fact]
+        public void SavesSurviveARestartUnderKeyPlusSuffix()
+        {
+            string folder = NewFolder();
+            EngineHost.Reset(folder);
+            SaveDataManager.SetInt("TIMES_BEATEN", 3);
+            SaveDataManager.SetInt(BucketGameplay.EXTRA_BALLS_LEVEL_PLAYED, "4", 1);
+            SaveDataManager.SetFloat(BucketDailyChallenges.CHALLENGE_TIME, "Monday", 42.5f);
+            SaveDataManager.SetInt(BucketDailyChallenges.BEST_RANK, 12);
+
+            EngineHost.Reset(NewFolder());
+            Assert.Equal(0, SaveDataManager.GetInt("TIMES_BEATEN", 0));
+
+            EngineHost.Reset(folder);
+            Assert.Equal(3, SaveDataManager.GetInt("TIMES_BEATEN", 0));
+            Assert.Equal(1, SaveDataManager.GetInt(BucketGameplay.EXTRA_BALLS_LEVEL_PLAYED, "4", 0));
+            Assert.Equal(0, SaveDataManager.GetInt(BucketGameplay.EXTRA_BALLS_LEVEL_PLAYED, "5", 0));
+            Assert.Equal(42.5f, SaveDataManager.GetFloat(BucketDailyChallenges.CHALLENGE_TIME, "Monday", 120f));
+            Assert.Equal(12, SaveDataManager.GetInt(SaveKeys.DAILY_CHALLENGE_BEST_RANK, -1));
+        }
+
+        [Fact]
+        public void SFXOffOrAPausedChannelPlaysNothing()
+        {
+            EngineHost.Reset(NewFolder());
+            List<string> log = new List<string>();
+            Application.LogCallback capture = (message, stack, type) => log.Add(message);
+            Application.logMessageReceived += capture;
+            AudioManager audio = AudioManager.Instance;
+
+            audio.PauseChannel((int)AudioManager.AudioChannel.GamePlay3D);
+            audio.PlayOneShot("blockHit1A", (int)AudioManager.AudioChannel.GamePlay3D, 1f);
+            audio.PlayOneShot("buttonClick");
+            audio.SetSFXEnable(false, false);
+            audio.PlayOneShot("back");
+            Application.logMessageReceived -= capture;
+
+            Assert.Equal(new[] { "[Audio] play buttonClick on channel 2" }, log.FindAll(l => l.StartsWith("[Audio]")));
+        }
+
+        [Fact]
+        public void SoundSwitchedOffInThePauseMenuStaysOffAfterARestart()
+        {
+            string folder = NewFolder();
+            EngineHost.Reset(folder);
+            List<string> log = new List<string>();
+            Application.LogCallback capture = (message, stack, type) => log.Add(message);
+            Application.logMessageReceived += capture;
+
+            AudioToggle toggle = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AudioToggle")).GetComponent<AudioToggle>();
+            toggle.OnToggleSFX();
+            EngineHost.RunSeconds(1f);
+            AudioManager.Instance.PlayOneShot("buttonClick");
+            EngineHost.Reset(folder);
+            AudioManager.Instance.PlayOneShot("back");
+            Application.logMessageReceived -= capture;
+
+            Assert.False(AudioManager.Instance.AudioEnabled);
+            Assert.Equal(new[] { "[Audio] play toggleOff on channel 2" }, log.FindAll(l => l.StartsWith("[Audio]")));
+        }
+
+        [Fact]
+        public void AMissingLocalisationKeyReadsAsItself()
+        {
+            TextManager.Initialize();
+            Assert.Equal("Tap to play", TextManager.Get("SplashScreen.TapToPlay"));
+            Assert.Equal("No.Such.Key", TextManager.Get("No.Such.Key"));
+        }
+    }
+}
