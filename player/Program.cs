@@ -39,7 +39,14 @@ namespace Player
             string line;
             while ((line = input.ReadLine()) != null)
             {
-                runner.Execute(line);
+                try
+                {
+                    runner.Execute(line);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("[Player] " + line.Trim() + ": " + e.Message);
+                }
             }
             return 0;
         }

@@ -78,16 +78,9 @@ namespace Player
                     Send(parts[1], parts[2], parts.Length > 3 ? string.Join(" ", parts.Skip(3)) : null);
                     break;
                 case "enter":
-                    EngineHost.TriggerEnter2D(Require(parts[1]), Require(parts[2]));
-                    EngineHost.RunFrames(1);
-                    break;
                 case "exit":
-                    EngineHost.TriggerExit2D(Require(parts[1]), Require(parts[2]));
-                    EngineHost.RunFrames(1);
-                    break;
                 case "hit":
-                    EngineHost.CollisionEnter2D(Require(parts[1]), Require(parts[2]));
-                    EngineHost.RunFrames(1);
+                    Physics(parts);
                     break;
                 case "tilt":
                     EngineHost.Acceleration = new Vector3(float.Parse(parts[1], CultureInfo.InvariantCulture), 0f, 0f);
@@ -97,6 +90,9 @@ namespace Player
                     break;
                 case "offline":
                     EngineHost.Online = false;
+                    break;
+                case "ad":
+                    Ad(parts[1]);
                     break;
                 case "show":
                     Show();
@@ -120,6 +116,65 @@ namespace Player
             else
             {
                 target.SendMessage(method, arg);
+            }
+            EngineHost.RunFrames(1);
+        }
+
+        /// <summary>enter|exit|hit OBJECT OTHER [COUNT]: with the first COUNT active objects named OTHER.</summary>
+        private void Physics(string[] parts)
+        {
+            GameObject first = Require(parts[1]);
+            int count = parts.Length > 3 ? int.Parse(parts[3], CultureInfo.InvariantCulture) : 1;
+            GameObject[] others = UnityEngine.Object.FindObjectsOfType<Transform>()
+                .Select(t => t.gameObject)
+                .Where(o => o.name == parts[2] && o.activeInHierarchy && o != first)
+                .Take(count)
+                .ToArray();
+            if (others.Length == 0)
+            {
+                throw new InvalidOperationException("no active object named " + parts[2]);
+            }
+            foreach (GameObject other in others)
+            {
+                if (parts[0] == "enter")
+                {
+                    EngineHost.TriggerEnter2D(first, other);
+                }
+                else if (parts[0] == "exit")
+                {
+                    EngineHost.TriggerExit2D(first, other);
+                }
+                else
+                {
+                    EngineHost.CollisionEnter2D(first, other);
+                }
+            }
+            m_out.WriteLine("[Player] " + parts[0] + " " + first.name + " with " + others.Length + " x " + parts[2]);
+            EngineHost.RunFrames(1);
+        }
+
+        /// <summary>What the ad network reports on the provider: watched, skipped, failed, interstitial.</summary>
+        private void Ad(string outcome)
+        {
+            Core.Ads.AdsProviderBase provider = Core.Ads.AdsManager.Instance.GetAdProvider();
+            switch (outcome)
+            {
+                case "watched":
+                    provider.onRewardedVideoAdOpened();
+                    provider.onRewardedVideoAdRewarded(new Core.Ads.AdPlacement());
+                    provider.onRewardedVideoAdClosed();
+                    break;
+                case "skipped":
+                    provider.onRewardedVideoAdOpened();
+                    provider.onRewardedVideoAdClosed();
+                    break;
+                case "failed":
+                    provider.onRewardedVideoAdShowFailed(0, "no fill");
+                    break;
+                case "interstitial":
+                    provider.onInterstitialAdOpened();
+                    provider.onInterstitialAdClosed(string.Empty);
+                    break;
             }
             EngineHost.RunFrames(1);
         }

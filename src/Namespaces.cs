@@ -2,7 +2,6 @@
 namespace Spillz { }
 namespace Utils { }
 namespace BrataNoUtils { }
-namespace RateUs { }
 namespace Prefabs.Video { }
 namespace Core.LCAP { }
 namespace Core.Interface { }
@@ -16,3 +15,6 @@ namespace Entry.Pickups { }
 namespace UI.InGameUI { }
 namespace UI.InGameUIMapPath { }
 namespace UI.InGameUIPachinko.Popups { }
+namespace RateUs { }
+namespace Kanga.Facebook { }
+namespace Core.Notification { }

@@ -37,7 +37,3 @@ public class RateAppManager : MonoSingleton<RateAppManager>
     }
 }
 
-// ChallengeMapScreen imports RateUs; the rating code above needs no namespace of its own.
-namespace RateUs
-{
-}

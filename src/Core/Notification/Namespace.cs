@@ -1,4 +1,0 @@
-// AdsManager imports Core.Notification (GAPS slip 5); the notification code is in Core.Notifications.
-namespace Core.Notification
-{
-}
