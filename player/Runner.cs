@@ -30,6 +30,7 @@ namespace Player
             EngineHost.Reset(saveFolder);
             m_out.WriteLine("[Player] save folder " + saveFolder);
 
+            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Gameplay/CameraTracker"));
             Canvas rootCanvas = new GameObject("RootCanvas").AddComponent<Canvas>();
             Canvas gameplayCanvas = new GameObject("GameplayCanvas").AddComponent<Canvas>();
 
@@ -80,7 +81,15 @@ namespace Player
                 case "enter":
                 case "exit":
                 case "hit":
+                case "stay":
                     Physics(parts);
+                    break;
+                case "mouse":
+                    EngineHost.MousePosition = new Vector3(float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture), 0f);
+                    break;
+                case "move":
+                    Require(parts[1]).transform.position += new Vector3(0f, float.Parse(parts[2], CultureInfo.InvariantCulture), 0f);
+                    EngineHost.RunFrames(1);
                     break;
                 case "tilt":
                     EngineHost.Acceleration = new Vector3(float.Parse(parts[1], CultureInfo.InvariantCulture), 0f, 0f);
@@ -93,6 +102,9 @@ namespace Player
                     break;
                 case "ad":
                     Ad(parts[1]);
+                    break;
+                case "device":
+                    Device(parts);
                     break;
                 case "show":
                     Show();
@@ -144,6 +156,10 @@ namespace Player
                 {
                     EngineHost.TriggerExit2D(first, other);
                 }
+                else if (parts[0] == "stay")
+                {
+                    EngineHost.TriggerStay2D(first, other);
+                }
                 else
                 {
                     EngineHost.CollisionEnter2D(first, other);
@@ -179,6 +195,24 @@ namespace Player
             EngineHost.RunFrames(1);
         }
 
+        /// <summary>device ar | device camera granted|denied | device surface detected|lost | device platform placed</summary>
+        private void Device(string[] parts)
+        {
+            switch (parts[1])
+            {
+                case "ar":
+                    global::Device.DeviceCapabilities.ArSupported = true;
+                    break;
+                case "camera":
+                    global::Device.DeviceCapabilities.GrantsCamera = parts[2] == "granted";
+                    break;
+                default:
+                    global::Device.DeviceCapabilities.ReportAr(parts[1] + " " + parts[2]);
+                    break;
+            }
+            EngineHost.RunFrames(1);
+        }
+
         private GameObject Require(string name)
         {
             GameObject found = EngineHost.Find(name);
@@ -202,6 +236,10 @@ namespace Player
                 foreach (TMPro.TextMeshProUGUI label in shown.GetComponentsInChildren<TMPro.TextMeshProUGUI>())
                 {
                     WriteText(label.name, label.text);
+                }
+                foreach (StarsWidget stars in shown.GetComponentsInChildren<StarsWidget>())
+                {
+                    m_out.WriteLine("    stars: " + stars.GetStarsAwarded());
                 }
             }
         }

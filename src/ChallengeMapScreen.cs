@@ -692,6 +692,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
             m_currentCupId = selectedCupId;
             // The map is rebuilt only when the cup actually changes, but the UI is always
             // refreshed with force.
+            DeleteChunks();
             InitialConfig();
             ConfigureLevels();
         }

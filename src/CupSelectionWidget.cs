@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Row of CupCell cells, one per cup the player owns (or per cup), the current cup shown equipped.
+/// Row of CupCell cells, one per cup the player owns (or per cup), the equipped cup shown equipped.
+/// The cells are made again each time the row comes back on screen (after the CustomiseScreen).
 /// </summary>
 public class CupSelectionWidget : SpillzBaseBehaviour, CupCell.IDelegate
 {
@@ -10,6 +11,8 @@ public class CupSelectionWidget : SpillzBaseBehaviour, CupCell.IDelegate
     {
         void CupSelectionChanged();
     }
+
+    private const string CUP_CATEGORY = "cup";
 
     [SerializeField] private CupCell m_cellPrefab;
     [SerializeField] private Transform m_cellRoot;
@@ -25,6 +28,15 @@ public class CupSelectionWidget : SpillzBaseBehaviour, CupCell.IDelegate
         m_showAllCups = showAllCups;
         m_delegate = del;
         ShowCells();
+    }
+
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        if (m_delegate != null)
+        {
+            ShowCells();
+        }
     }
 
     public int GetActiveCupIndex()
@@ -50,13 +62,13 @@ public class CupSelectionWidget : SpillzBaseBehaviour, CupCell.IDelegate
         m_cells.Clear();
 
         Cup[] cups = LevelManager.Instance.GetCups();
-        Cup current = LevelManager.Instance.GetCurrentCup();
+        InventoryItemAccessor equipped = InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory(CUP_CATEGORY);
         for (int i = 0; i < cups.Length; ++i)
         {
             if (m_showAllCups || InventoryItemManager.Instance.HasItem(cups[i].Identifier))
             {
                 CupCell cell = Instantiate(m_cellPrefab, m_cellRoot);
-                cell.Configure(this, cups[i], i, current != null && cups[i].Identifier == current.Identifier, m_isAR);
+                cell.Configure(this, cups[i], i, equipped != null && cups[i].Identifier == equipped.clientID, m_isAR);
                 m_cells.Add(cell);
             }
         }

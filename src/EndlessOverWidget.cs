@@ -160,7 +160,6 @@ public class EndlessOverWidget : BaseBehaviour
 				}
 			}
 		}
-		ResetXPToGive();
     }
 
 	public bool CanShowDoubleXPButton()

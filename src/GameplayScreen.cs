@@ -639,6 +639,11 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
         {
             CreateSingleMilestone();
         }
+        else
+        {
+            m_leaderboardServer = new LeaderboardServer(this);
+            m_leaderboardServer.RequestLeaderboard();
+        }
         ReorderPauseMenu();
     }
 
@@ -1569,10 +1574,6 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
         if (MonoSingleton<AdsManager>.Instance.TryToShowInterstitial("interstitial_game_over_retry", OnRetryPressed))
         {
             InterstitialStartedShow();
-        }
-        else
-        {
-            OnRetryPressed();
         }
     }
 

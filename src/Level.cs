@@ -69,8 +69,7 @@ public class Level : SpillzBaseBehaviour
 
 	/// <summary>
 	/// With null settings the serialized star and unlock values stay in use. In an FTUE level
-	/// nothing is swapped and m_shapeList stays null, so GetShapes and GetShapeToInciteSmash need a
-	/// non-FTUE Configure first.
+	/// nothing is swapped.
 	/// </summary>
 	public virtual void Configure(SpillzGameSettings gameSettings, SpillzLevel settings, bool isFtue = false, bool isAR = false)
 	{
@@ -106,10 +105,10 @@ public class Level : SpillzBaseBehaviour
 					DestroyImmediate(arenaObjects[i].gameObject);
 				}
 			}
-			
-			// Scene-wide search, so shapes outside this level's hierarchy are listed too.
-			m_shapeList = new List<Shape>(FindObjectsOfType<Shape>());
 		}
+
+		// Scene-wide search, so shapes outside this level's hierarchy are listed too.
+		m_shapeList = new List<Shape>(FindObjectsOfType<Shape>());
 	}
 
 	public Shape[] GetShapes()

@@ -27,6 +27,7 @@ public class LevelManager : MonoSingleton<LevelManager>
     private const string FTUE_BALL_PATH = "Prefabs/Balls/Ball";
     private const string CUP_FOLDER = "Prefabs/Cups/";
     private const string BACKGROUND_CATEGORY = "background";
+    private const string CUP_CATEGORY = "cup";
     private const string BALL_TYPE_TRIANGLE = "triangle";
 
     private static readonly string[] s_cupIds = { "cup_beginner", "cup_circular", "cup_decagon", "cup_duo_decagon",
@@ -60,9 +61,9 @@ public class LevelManager : MonoSingleton<LevelManager>
 
     public void RequestAllLevels()
     {
-        SpillzRequests.SpillzLevel.RequestLevelSettings(new SpillzRequests.SpillzLevel.LevelBaseOptions(false), Criteria(typeof(SpillzServerObjects.SpillzLevel)),
+        SpillzRequests.SpillzLevel.RequestLevelSettings(new SpillzRequests.SpillzLevel.LevelBaseOptions(false), LevelCriteria(null),
             OnRequestFailed, r => m_levels = ReadAll<SpillzServerObjects.SpillzLevel>(r), r => m_levels = ReadAll<SpillzServerObjects.SpillzLevel>(r));
-        SpillzRequests.SpillzLevel.RequestLevelSettings(new SpillzRequests.SpillzLevel.LevelBaseOptions(true), Criteria(typeof(SpillzServerObjects.SpillzLevel)),
+        SpillzRequests.SpillzLevel.RequestLevelSettings(new SpillzRequests.SpillzLevel.LevelBaseOptions(true), LevelCriteria("augmented_reality"),
             OnRequestFailed, r => m_arLevels = ReadAll<SpillzServerObjects.SpillzLevel>(r), r => m_arLevels = ReadAll<SpillzServerObjects.SpillzLevel>(r));
         SpillzRequests.SpillzLevel.RequestWorldSettings(new EvrarioRequests.BaseOptions(), Criteria(typeof(SpillzServerObjects.SpillzWorld)),
             OnRequestFailed, r => m_worlds = ReadAll<SpillzServerObjects.SpillzWorld>(r), r => m_worlds = ReadAll<SpillzServerObjects.SpillzWorld>(r));
@@ -72,6 +73,14 @@ public class LevelManager : MonoSingleton<LevelManager>
     {
         CacheSearchCriteria criteria = new CacheSearchCriteria();
         criteria.type = type;
+        return criteria;
+    }
+
+    /// <summary>Levels by category too, so AR and plain levels stay apart in the cache.</summary>
+    private static CacheSearchCriteria LevelCriteria(string category)
+    {
+        CacheSearchCriteria criteria = Criteria(typeof(SpillzServerObjects.SpillzLevel));
+        criteria.fieldData["category_id"] = category;
         return criteria;
     }
 
@@ -153,6 +162,31 @@ public class LevelManager : MonoSingleton<LevelManager>
     public int GetJustPlayedLevel()
     {
         return m_justPlayedLevel;
+    }
+
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        UIEvents.XPRewardEquip += OnRewardEquipped;
+    }
+
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+        UIEvents.XPRewardEquip -= OnRewardEquipped;
+    }
+
+    /// <summary>
+    /// A cup equipped from an XP reward becomes the active cup, as one equipped in the CustomiseScreen does.
+    /// </summary>
+    private void OnRewardEquipped(string category)
+    {
+        SpillzInventoryItemAccessor cup = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory(category) as SpillzInventoryItemAccessor;
+        if (category == CUP_CATEGORY && cup != null)
+        {
+            SetCurrentCup(cup.themeItem.GetComponent<Cup>());
+            SpillzSaveManager.Instance.SetActiveCup(false, false, cup.clientID);
+        }
     }
 
     public Cup[] GetCups()
@@ -242,7 +276,7 @@ public class LevelManager : MonoSingleton<LevelManager>
     {
         if (m_cameraTracker == null)
         {
-            m_cameraTracker = Instantiate(Resources.Load<GameObject>(CAMERA_PATH)).GetComponent<CameraTracker>();
+            m_cameraTracker = FindObjectOfType<CameraTracker>() ?? Instantiate(Resources.Load<GameObject>(CAMERA_PATH)).GetComponent<CameraTracker>();
         }
         return m_cameraTracker;
     }

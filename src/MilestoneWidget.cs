@@ -14,12 +14,9 @@ public class MilestoneWidget : BaseBehaviour
 
     private int m_distance;
 
-    /// <summary>
-    /// HighScoreObject carries no score or name yet, so only the leader flag is shown.
-    /// </summary>
     public void Configure(HighScoreObject score, bool isFirst)
     {
-        m_highlight.SetActive(isFirst);
+        Configure(score.score, score.name, isFirst);
     }
 
     public void Configure(int distance, string name, bool highlight)

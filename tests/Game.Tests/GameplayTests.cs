@@ -88,6 +88,7 @@ namespace Game.Tests
             for (int i = 0; i < 3; ++i)
             {
                 FinishWithBallsLeft(30);
+                EngineHost.RunSeconds(1f);
                 screen.OnGameOverRetryPressed();
                 EngineHost.RunSeconds(1f);
             }

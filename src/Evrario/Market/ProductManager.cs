@@ -32,6 +32,12 @@ namespace Evrario.Market
             return m_products != null && Store.IsPurchased(m_products.GetNoAdsProduct());
         }
 
+        public void PurchaseNoAds(Action<PurchaseResult> callback)
+        {
+            bool paid = m_products != null && Store.Purchase(m_products.GetNoAdsProduct());
+            callback(paid ? PurchaseResult.Success : PurchaseResult.Failed);
+        }
+
         /// <summary>
         /// Calls back once per product the store gives back, or once with Failed when it gives none.
         /// </summary>

@@ -19,6 +19,15 @@ namespace Device
         /// </summary>
         public static bool? CameraGranted;
 
+        /// <summary>What the AR camera reports: "surface detected", "surface lost" or "platform placed".</summary>
+        public static event System.Action<string> ArTracking;
+
+        public static void ReportAr(string what)
+        {
+            System.Console.WriteLine("[Device] AR " + what);
+            ArTracking?.Invoke(what);
+        }
+
         public static bool RequestCamera()
         {
             CameraGranted = GrantsCamera;

@@ -83,7 +83,9 @@ public static class GameServer
             JObject user = users.Find(u => (string)u["objectID"] == playerId);
             if (user == null)
             {
-                return Error(404, "unknown player");
+                // A player made in an earlier run, which the real server would still hold.
+                user = new JObject { { "objectID", playerId } };
+                users.Add(user);
             }
             user.Merge(args, s_replace);
             return Reply("users", user);

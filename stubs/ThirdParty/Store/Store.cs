@@ -15,7 +15,15 @@ namespace AppStore
 
         public static string[] RestorePurchases()
         {
+            System.Console.WriteLine("[Store] restore purchases: " + s_purchased.Count + " restored");
             return s_purchased.ToArray();
+        }
+
+        /// <summary>The store's purchase dialog: the stand-in takes no payment, so it answers unpaid.</summary>
+        public static bool Purchase(string productId)
+        {
+            System.Console.WriteLine("[Store] purchase " + productId + ": " + (IsPurchased(productId) ? "owned" : "not paid"));
+            return IsPurchased(productId);
         }
 
         /// <summary>

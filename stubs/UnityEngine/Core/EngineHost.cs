@@ -69,6 +69,8 @@ namespace UnityEngine
 
         public static void TriggerExit2D(GameObject a, GameObject b) => Physics("OnTriggerExit2D", a, b, null);
 
+        public static void TriggerStay2D(GameObject a, GameObject b) => Physics("OnTriggerStay2D", a, b, null);
+
         public static void CollisionEnter2D(GameObject a, GameObject b, Vector2 relativeVelocity = default) => Physics("OnCollisionEnter2D", a, b, relativeVelocity);
 
         // Builds the scene root as Unity loads it: a GameObject carrying rootType, fields filled as a prefab's, then active.
@@ -188,6 +190,11 @@ namespace UnityEngine
         {
             if (value is string s && type != typeof(string) && type != typeof(object))
             {
+                // An object argument (as a button's inspector call gives) is named by its active object.
+                if (typeof(Component).IsAssignableFrom(type))
+                {
+                    return GameObject.Find(s)?.GetComponent(type);
+                }
                 return type.IsEnum ? Enum.Parse(type, s, true) : Convert.ChangeType(s, type, System.Globalization.CultureInfo.InvariantCulture);
             }
             return value;

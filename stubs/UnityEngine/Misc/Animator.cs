@@ -1,5 +1,6 @@
 // Stands in for Unity's engine: Animator records the state played; no clips run, no events fire.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -7,17 +8,31 @@ namespace UnityEngine
     {
         private string m_name;
 
-        internal AnimatorStateInfo(string name, float normalizedTime)
+        internal AnimatorStateInfo(string name, float normalizedTime, AnimationClip clip)
         {
             m_name = name;
-            this.normalizedTime = normalizedTime;
+            this.normalizedTime = normalizedTime / clip.length;
+            length = clip.length;
+            loop = clip.isLooping;
         }
 
-        public float length => 1f;
-        public bool loop => false;
+        public float length { get; }
+        public bool loop { get; }
         public float normalizedTime { get; }
 
         public bool IsName(string name) => m_name != null && m_name == name;
+    }
+
+    // A state plays the clip named like it; without one it lasts 1 s and does not loop.
+    public class AnimationClip : Object
+    {
+        public float length = 1f;
+        public bool isLooping;
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips = new AnimationClip[0];
     }
 
     public class Animator : Behaviour
@@ -28,6 +43,7 @@ namespace UnityEngine
         private float m_startTime;
 
         public float speed = 1f;
+        public RuntimeAnimatorController runtimeAnimatorController;
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
         {
@@ -54,7 +70,8 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo(m_state, m_startNormalizedTime + (Time.time - m_startTime) * speed);
+            AnimationClip clip = runtimeAnimatorController?.animationClips.FirstOrDefault(c => c.name == m_state) ?? new AnimationClip();
+            return new AnimatorStateInfo(m_state, m_startNormalizedTime * clip.length + (Time.time - m_startTime) * speed, clip);
         }
     }
 }

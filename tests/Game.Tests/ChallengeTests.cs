@@ -1,0 +1,151 @@
+using System;
+using System.IO;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The challenge loop through the start program: map, level, stars, map again.
+    [Collection("Engine")]
+    public class ChallengeTests
+    {
+        private readonly string m_save = Path.Combine(Path.GetTempPath(), "challenge-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly StringWriter m_log = new StringWriter();
+        private Runner m_runner;
+
+        // A save with the tutorial done and the given stars per level (cup_regular).
+        public ChallengeTests()
+        {
+            GameServer.Reset();
+            Directory.CreateDirectory(m_save);
+            File.WriteAllText(Path.Combine(m_save, "BUCKET_DEFAULT.json"), "{\"ftue_first_play_complete\":true}");
+        }
+
+        private void SetStars(string stars)
+        {
+            File.WriteAllText(Path.Combine(m_save, "PlayerPrefs.json"), "{\"challenge_stars_cup_regular\":\"" + stars + "\"}");
+        }
+
+        private string Run(params string[] commands)
+        {
+            int start = m_log.GetStringBuilder().Length;
+            TextWriter console = Console.Out;
+            Console.SetOut(m_log);
+            try
+            {
+                if (m_runner == null)
+                {
+                    m_runner = new Runner(m_log);
+                    m_runner.Boot(m_save);
+                    Run("frames 30", "tap", "frames 30");
+                }
+                foreach (string command in commands)
+                {
+                    m_runner.Execute(command);
+                }
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return m_log.ToString().Substring(start);
+        }
+
+        // From the start screen to the level's start, past the star popup and the camera pan.
+        private string StartLevel(int level)
+        {
+            return Run("send StartScreen OnChallengesPressed", "frames 10", "send Level" + level + " Press", "frames 5",
+                "show", "send m_starRequirement OnStartPressed", "tap", "seconds 1");
+        }
+
+        // balls enter the cup, `lost` leave it through the kill zone, the cup reaches Finish.
+        private string Finish(int balls, int lost)
+        {
+            return Run("enter cup_regular(Clone) Ball(Clone) " + balls, "exit KillZone Ball(Clone) " + lost,
+                "enter Finish cup_regular(Clone)", "seconds 3.5", "show");
+        }
+
+        [Fact]
+        public void ALevelPlayedToThreeStarsKeepsThemAndTheMapShowsThem()
+        {
+            string start = StartLevel(1);
+            Assert.Contains("m_text3StarRequirement: 15", start);
+            Assert.Contains("spillz_challenge_started level_number=0", start);
+
+            string end = Finish(30, 10);
+            Assert.Contains("m_numBallsInCup: 20", end);
+            Assert.Contains("m_completedText: Level complete!", end);
+            Assert.Contains("status=completed", end);
+            Assert.Contains("stars=3", end);
+
+            Assert.Contains("XP +30", Run("send Star2 AnimEventOnFinish", "seconds 1"));
+            Assert.Equal("3", PlayerPrefs.GetString("challenge_stars_cup_regular"));
+
+            string map = Run("send GameplayScreen OnGameOverQuitPressed", "frames 5", "show");
+            Assert.Contains("Level1: 1 ***", map);
+            Assert.Contains("m_uiStarsOwned: 3", map);
+            Assert.Equal(1, LevelManager.Instance.CurrentDifficultyLevel());
+        }
+
+        [Fact]
+        public void ALevelPlayedToZeroStarsFailsCountsTheFailAndKeepsNoStars()
+        {
+            SetStars("2");
+            StartLevel(2);
+            string end = Finish(30, 27);
+            Assert.Contains("m_completedText: Level failed", end);
+            Assert.Contains("status=failed", end);
+            Assert.Contains("stars=0", end);
+
+            string map = Run("seconds 2", "send GameplayScreen OnGameOverQuitPressed", "frames 5", "show");
+            Assert.Contains("Level2: 2 \n", map.Replace("\r", ""));
+            Assert.Equal("2", PlayerPrefs.GetString("challenge_stars_cup_regular"));
+            Assert.Equal(1, Core.Utils.SaveDataManager.GetInt(BucketGameplay.LEVEL_FAILS, "1"));
+        }
+
+        [Fact]
+        public void ATimedLevelRunsOutOfTimeAndShowsTheTimeLostPanel()
+        {
+            SetStars("3,3,3");
+            Assert.Contains("m_timerText: 30", StartLevel(4));
+
+            string counting = Run("send m_timerGameObject StartTimer", "seconds 15", "show");
+            Assert.Contains("m_timerDisplayText: 14", counting);
+            Assert.DoesNotContain("play countDown", counting);
+
+            string over = Run("seconds 16", "show");
+            Assert.Equal(11, over.Split("play countDown").Length - 1);
+            Assert.Contains("play timesUp", over);
+            Assert.Contains("m_timerDisplayText: 0", over);
+            // The finish line reached after the time ran out does not complete the level.
+            string lost = Run("enter Finish cup_regular(Clone)", "seconds 3.5", "send m_timerGameObject ShowGameOver", "show");
+            Assert.DoesNotContain("spillz_challenge_stats", lost);
+            Assert.Contains("m_completedText: Level failed", lost);
+        }
+
+        [Fact]
+        public void SkipLevelAfterTheFailsNeedsTheConnectionAndAWatchedAd()
+        {
+            SetStars("2");
+            StartLevel(2);
+            for (int i = 0; i < 3; ++i)
+            {
+                Run("enter Finish cup_regular(Clone)", "seconds 5.5", "send GameplayScreen OnGameOverRetryPressed", "seconds 1");
+            }
+            Assert.True(GameObject.Find("SkipLevel").transform.Find("m_button").gameObject.activeSelf);
+
+            string offline = Run("offline", "send SkipLevel OnSkipLevelPressed", "show");
+            Assert.Contains("[Show] PopupNoConnection", offline);
+            Assert.DoesNotContain("ad_reward_displayed", offline);
+
+            string skipped = Run("online", "send SkipLevel OnSkipLevelPressed", "ad skipped", "frames 5");
+            Assert.DoesNotContain("level_skipped", skipped);
+
+            string watched = Run("send SkipLevel OnSkipLevelPressed", "ad watched", "frames 5", "show");
+            Assert.Contains("level_skipped level_id=level_02 level_number=1", watched);
+            Assert.Contains("[Show] ChallengeMapScreen", watched);
+            Assert.Equal("2,0", PlayerPrefs.GetString("challenge_stars_cup_regular"));
+        }
+    }
+}
