@@ -1,5 +1,8 @@
+using System;
+using System.IO;
 using System.Linq;
 using Core.Utils;
+using EngineHost = UnityEngine.EngineHost;
 using Xunit;
 
 namespace Game.Tests
@@ -42,6 +45,30 @@ namespace Game.Tests
         {
             // RFC 4231 test case 2.
             Assert.Equal("W9zBRr9gdU5qBCQmCJV1x1oAPwidJzmDnexYuWTsOEM=", Crypto.GetHMAC("Jefe", "what do ya want for nothing?"));
+        }
+
+        [Fact]
+        public void ShareMomentCapturesOnlyWhenMoreThanTheTriggerIsLostWithinTheWindow()
+        {
+            EngineHost.Reset(Path.Combine(Path.GetTempPath(), "share-" + Guid.NewGuid().ToString("N")));
+            // Shipped settings: 60 frames in, 30 frames of delay, more than 10 balls lost.
+            ShareMomentCheck check = new ShareMomentCheck();
+            check.Init();
+
+            Feed(check, 90, 30);
+            Assert.False(check.ShouldCaptureScreen());
+            Feed(check, 40, 20);
+            Assert.False(check.ShouldCaptureScreen());
+            Feed(check, 40, 19);
+            Assert.True(check.ShouldCaptureScreen());
+        }
+
+        private static void Feed(ShareMomentCheck check, int frames, int balls)
+        {
+            for (int i = 0; i < frames; ++i)
+            {
+                check.Update(balls);
+            }
         }
     }
 }
