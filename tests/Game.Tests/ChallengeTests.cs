@@ -1,6 +1,4 @@
-using System;
 using System.IO;
-using Player;
 using UnityEngine;
 using Xunit;
 
@@ -10,46 +8,25 @@ namespace Game.Tests
     [Collection("Engine")]
     public class ChallengeTests
     {
-        private readonly string m_save = Path.Combine(Path.GetTempPath(), "challenge-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly StringWriter m_log = new StringWriter();
-        private Runner m_runner;
+        private readonly PlayerSession m_session;
 
         // A save with the tutorial done and the given stars per level (cup_regular).
         public ChallengeTests()
         {
             GameServer.Reset();
-            Directory.CreateDirectory(m_save);
-            File.WriteAllText(Path.Combine(m_save, "BUCKET_DEFAULT.json"), "{\"ftue_first_play_complete\":true}");
+            m_session = new PlayerSession(tutorialDone: true);
         }
 
         private void SetStars(string stars)
         {
-            File.WriteAllText(Path.Combine(m_save, "PlayerPrefs.json"), "{\"challenge_stars_cup_regular\":\"" + stars + "\"}");
+            File.WriteAllText(Path.Combine(m_session.SaveFolder, "PlayerPrefs.json"), "{\"challenge_stars_cup_regular\":\"" + stars + "\"}");
         }
 
+        // Commands through the start program; the first call boots and taps to the start screen.
         private string Run(params string[] commands)
         {
-            int start = m_log.GetStringBuilder().Length;
-            TextWriter console = Console.Out;
-            Console.SetOut(m_log);
-            try
-            {
-                if (m_runner == null)
-                {
-                    m_runner = new Runner(m_log);
-                    m_runner.Boot(m_save);
-                    Run("frames 30", "tap", "frames 30");
-                }
-                foreach (string command in commands)
-                {
-                    m_runner.Execute(command);
-                }
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return m_log.ToString().Substring(start);
+            string booted = m_session.Runner == null ? m_session.Run("frames 30", "tap", "frames 30") : string.Empty;
+            return booted + m_session.Run(commands);
         }
 
         // From the start screen to the level's start, past the star popup and the camera pan.

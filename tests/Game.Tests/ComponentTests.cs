@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Core.Utils;
-using Player;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -34,15 +33,11 @@ namespace Game.Tests
         [Fact]
         public void SplashBallsSpawnFallAndAreCleanedUp()
         {
-            StringWriter output = new StringWriter();
-            Runner runner = new Runner(output);
-            runner.Boot(m_folder);
-            runner.Execute("seconds 4.5");
-            runner.Execute("enter SplashCollider SplashBall 10");
-            runner.Execute("frames 1");
+            PlayerSession session = new PlayerSession(m_folder);
+            string output = session.Run("seconds 4.5", "enter SplashCollider SplashBall 10", "frames 1");
 
-            Assert.Contains("enter SplashCollider with 6 x SplashBall", output.ToString());
-            Assert.Throws<InvalidOperationException>(() => runner.Execute("enter SplashCollider SplashBalls(Clone)"));
+            Assert.Contains("enter SplashCollider with 6 x SplashBall", output);
+            Assert.Throws<InvalidOperationException>(() => session.Runner.Execute("enter SplashCollider SplashBalls(Clone)"));
         }
 
         [Fact]

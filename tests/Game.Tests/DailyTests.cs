@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Text.RegularExpressions;
 using Core.Utils;
-using Player;
 using Xunit;
 
 namespace Game.Tests
@@ -14,37 +12,22 @@ namespace Game.Tests
             + "|enter cup_regular(Clone) Ball(Clone) 30|exit cup_regular(Clone) Ball(Clone) 8"
             + "|enter Finish cup_regular(Clone)|seconds 4";
 
-        private readonly StringWriter m_output = new StringWriter();
-        private readonly Runner m_runner;
+        private readonly PlayerSession m_session;
 
         public DailyTests()
         {
-            string save = Path.Combine(Path.GetTempPath(), "daily-test-" + Guid.NewGuid().ToString("N"));
             GameServer.Reset();
-            m_runner = new Runner(m_output);
-            m_runner.Boot(save);
+            PlayerSession first = new PlayerSession();
+            first.Run();
             FtueSystem.Instance.SetFtueFirstPlayComplete();
-            m_runner.Boot(save);
+            m_session = new PlayerSession(first.SaveFolder);
+            m_session.Run();
         }
 
         // Runs the commands ('|' between them) and gives what they printed.
         private string Run(string commands)
         {
-            TextWriter console = Console.Out;
-            Console.SetOut(m_output);
-            m_output.GetStringBuilder().Clear();
-            try
-            {
-                foreach (string command in commands.Split('|'))
-                {
-                    m_runner.Execute(command);
-                }
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return m_output.ToString();
+            return m_session.Run(commands.Split('|'));
         }
 
         [Fact]

@@ -1,8 +1,5 @@
-using System;
-using System.IO;
 using System.Linq;
 using AppStore;
-using Player;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -14,40 +11,16 @@ namespace Game.Tests
     public class EndlessTests
     {
         private const string CUP = "cup_regular(Clone)";
-        private readonly StringWriter m_out = new StringWriter();
-        private Runner m_runner;
+        private PlayerSession m_session;
 
         // From the start screen (tutorial done) into endless with the 30 spawned balls in the cup.
         private GameplayScreen StartEndless()
         {
             GameServer.Reset();
-            string save = Path.Combine(Path.GetTempPath(), "endless-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(save);
-            File.WriteAllText(Path.Combine(save, "BUCKET_DEFAULT.json"), "{\"ftue_first_play_complete\":true}");
-            m_runner = new Runner(m_out);
-            m_runner.Boot(save);
-            Run("frames 30", "tap", "frames 30", "send StartScreen OnEndlessModePressed", "frames 10",
+            m_session = new PlayerSession(tutorialDone: true);
+            m_session.Run("frames 30", "tap", "frames 30", "send StartScreen OnEndlessModePressed", "frames 10",
                 "send EndlessCupSelectionScreen OnPlayPressed", "frames 40", "enter " + CUP + " Ball(Clone) 30");
             return Object.FindObjectOfType<GameplayScreen>();
-        }
-
-        private string Run(params string[] commands)
-        {
-            int start = m_out.GetStringBuilder().Length;
-            TextWriter console = Console.Out;
-            Console.SetOut(m_out);
-            try
-            {
-                foreach (string command in commands)
-                {
-                    m_runner.Execute(command);
-                }
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return m_out.ToString().Substring(start);
         }
 
         // What physics does when the popped blocks let the cup fall.
@@ -64,7 +37,7 @@ namespace Game.Tests
 
         private void LoseBalls(int count)
         {
-            Run("exit " + CUP + " Ball(Clone) " + count, "seconds 3.2");
+            m_session.Run("exit " + CUP + " Ball(Clone) " + count, "seconds 3.2");
         }
 
         [Fact]
@@ -73,21 +46,21 @@ namespace Game.Tests
             StartEndless();
             EndlessArena arena = Object.FindObjectOfType<EndlessArena>();
             int blocks = arena.GetComponentsInChildren<EndlessBlock>().Length;
-            Run("tilt 0.5", "frames 2");
+            m_session.Run("tilt 0.5", "frames 2");
             Assert.Equal(1f, Physics2D.gravity.x, 3);
-            Run("send ShapeLine6(Clone) OnMouseDown");
+            m_session.Run("send ShapeLine6(Clone) OnMouseDown");
             Fall(450f);
             Assert.Equal("449m", Text("m_distanceTravelled"));
             Assert.True(arena.GetComponentsInChildren<EndlessBlock>().Length > blocks);
             Assert.True(EngineHost.Find("LeftSpout").activeSelf);
 
-            Run("send EndlessArena(Clone) SpoutBalls LeftSpout", "seconds 3");
+            m_session.Run("send EndlessArena(Clone) SpoutBalls LeftSpout", "seconds 3");
             Assert.Equal(40, Object.FindObjectsOfType<Ball>().Length);
 
             LoseBalls(27);
             Assert.Equal("449", Text("m_endlessOverUI/m_score"));
             Assert.Equal(449, SpillzSaveManager.Instance.GetEndlessScore("cup_regular"));
-            string output = Run("send GameplayScreen OnNoThanksPressed", "send m_endlessOverUI AnimEventGiveXP",
+            string output = m_session.Run("send GameplayScreen OnNoThanksPressed", "send m_endlessOverUI AnimEventGiveXP",
                 "send GameplayScreen OnGameOverQuitPressed", "frames 30");
             Assert.Contains("spillz_endless_stats score=449 cup_type=Inventory.cup_regular balls_claimed=10", output);
             Assert.Equal("449", Object.FindObjectOfType<StartScreen>().transform.Find("m_highScore").GetComponent<TMPro.TextMeshProUGUI>().text);
@@ -98,22 +71,22 @@ namespace Game.Tests
         {
             StartEndless();
             LoseBalls(30);
-            Assert.Contains("showVideo(GameplayScreen1)", Run("send GameplayScreen OnContinuePressed"));
+            Assert.Contains("showVideo(GameplayScreen1)", m_session.Run("send GameplayScreen OnContinuePressed"));
             Assert.True(EngineHost.Find("m_endlessOverUI").activeSelf);
-            Run("send GameplayScreen OnContinueUsed", "frames 60");
+            m_session.Run("send GameplayScreen OnContinueUsed", "frames 60");
             Assert.Null(EngineHost.Find("m_endlessOverUI"));
             Assert.Equal(15, Object.FindObjectsOfType<Ball>().Length);
 
-            Run("enter " + CUP + " Ball(Clone) 15");
+            m_session.Run("enter " + CUP + " Ball(Clone) 15");
             LoseBalls(15);
-            Assert.Contains("continue_used=True", m_out.ToString());
+            Assert.Contains("continue_used=True", m_session.Log);
 
             Store.SetPurchasedForTest(SpillzProducts.NO_ADS_CLIENT_ID);
             try
             {
                 StartEndless();
                 LoseBalls(30);
-                Assert.DoesNotContain("showVideo(GameplayScreen1)", Run("send GameplayScreen OnContinuePressed", "frames 60"));
+                Assert.DoesNotContain("showVideo(GameplayScreen1)", m_session.Run("send GameplayScreen OnContinuePressed", "frames 60"));
                 Assert.Null(EngineHost.Find("m_endlessOverUI"));
                 Assert.Equal(15, Object.FindObjectsOfType<Ball>().Length);
             }
@@ -133,25 +106,25 @@ namespace Game.Tests
             // The lid and low gravity start with the first block press and end with their timer.
             powerUps.PowerupLid(3);
             Assert.True(cup.transform.Find("m_lid").gameObject.activeSelf);
-            Run("seconds 4");
+            m_session.Run("seconds 4");
             Assert.True(cup.transform.Find("m_lid").gameObject.activeSelf);
-            Run("send ShapeLine6(Clone) OnMouseDown", "seconds 4");
+            m_session.Run("send ShapeLine6(Clone) OnMouseDown", "seconds 4");
             Assert.False(cup.transform.Find("m_lid").gameObject.activeSelf);
 
             Rigidbody2D ball = Object.FindObjectOfType<Ball>().GetComponent<Rigidbody2D>();
             powerUps.PowerupLowGravity(3);
             Assert.True(ball.gravityScale < 1f);
-            Run("seconds 4");
+            m_session.Run("seconds 4");
             Assert.True(ball.gravityScale < 1f);
-            Run("send ShapeLine6(Clone) OnMouseDown", "seconds 4");
+            m_session.Run("send ShapeLine6(Clone) OnMouseDown", "seconds 4");
             Assert.Equal(1f, ball.gravityScale);
 
             powerUps.PowerupStartSomeMetresDown(50);
-            Run("seconds 3");
+            m_session.Run("seconds 3");
             Assert.Equal("49m", Text("m_distanceTravelled"));
 
             powerUps.PowerupAddSomeBalls(5);
-            Run("seconds 2");
+            m_session.Run("seconds 2");
             Assert.Equal(35, Object.FindObjectsOfType<Ball>().Length);
         }
     }

@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using Device;
-using Player;
 using Xunit;
 
 namespace Game.Tests
@@ -10,42 +7,19 @@ namespace Game.Tests
     {
         private static readonly string[] s_toStartScreen = { "frames 5", "send PopupYesNo OnYesPressed", "tap", "frames 5" };
 
-        private static string Run(string saveFolder, params string[] commands)
-        {
-            StringWriter output = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                Runner runner = new Runner(output);
-                runner.Boot(saveFolder);
-                foreach (string command in commands)
-                {
-                    runner.Execute(command);
-                }
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
-        }
-
         /// <summary>A save folder whose tutorial is complete, so a tap leads to the start screen.</summary>
         private static string TutorialDoneSave()
         {
-            string save = Path.Combine(Path.GetTempPath(), "menu-test-" + Guid.NewGuid().ToString("N"));
-            Run(save, "frames 1");
+            PlayerSession session = new PlayerSession();
+            session.Run("frames 1");
             FtueSystem.Instance.SetFtueFirstPlayComplete();
-            return save;
+            return session.SaveFolder;
         }
 
         private static string OnStartScreen(string save, params string[] commands)
         {
-            string[] all = new string[s_toStartScreen.Length + commands.Length];
-            s_toStartScreen.CopyTo(all, 0);
-            commands.CopyTo(all, s_toStartScreen.Length);
-            return Run(save, all);
+            PlayerSession session = new PlayerSession(save);
+            return session.Run(s_toStartScreen) + session.Run(commands);
         }
 
         [Fact]
@@ -56,7 +30,7 @@ namespace Game.Tests
             string first = OnStartScreen(save, "send StartScreen OnSettingsPressed", "send AudioToggle OnToggleSFX", "seconds 1");
             Assert.Contains("[Audio] play toggleOff", first);
 
-            string second = Run(save, "frames 5", "tap", "frames 5", "send StartScreen OnSettingsPressed", "send m_settingsObject OnEmailPressed");
+            string second = new PlayerSession(save).Run("frames 5", "tap", "frames 5", "send StartScreen OnSettingsPressed", "send m_settingsObject OnEmailPressed");
             Assert.Contains("OpenURL: mailto:", second);
             Assert.DoesNotContain("[Audio]", second);
         }

@@ -1,8 +1,6 @@
-using System;
 using System.IO;
 using System.Linq;
 using Core.XP;
-using Player;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -13,47 +11,24 @@ namespace Game.Tests
     [Collection("Engine")]
     public class XPTests
     {
-        private readonly StringWriter m_out = new StringWriter();
-        private Runner m_runner;
+        private PlayerSession m_session;
 
         // Tutorial done, every item owned but those named, the XP given; then onto the challenge map.
         private void BootOnMap(int xp, params string[] notOwned)
         {
             GameServer.Reset();
-            string save = Path.Combine(Path.GetTempPath(), "xp-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(save);
+            m_session = new PlayerSession();
             string owned = string.Join(",", InventoryItemThemeManager.LoadItemsFile().items
                 .Where(i => !notOwned.Contains(i.clientID)).Select(i => "\"inventory_owned_" + i.code + "\":true"));
-            File.WriteAllText(Path.Combine(save, "BUCKET_DEFAULT.json"), "{\"ftue_first_play_complete\":true," + owned + "}");
-            File.WriteAllText(Path.Combine(save, "BUCKET_XP_DATA.json"), "{\"xp_data\":" + xp + "}");
-            m_runner = new Runner(m_out);
-            m_runner.Boot(save);
-            Run("frames 30", "tap", "frames 10", "send StartScreen OnChallengesPressed", "frames 10");
-        }
-
-        private string Run(params string[] commands)
-        {
-            int start = m_out.GetStringBuilder().Length;
-            TextWriter console = Console.Out;
-            Console.SetOut(m_out);
-            try
-            {
-                foreach (string command in commands)
-                {
-                    m_runner.Execute(command);
-                }
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return m_out.ToString().Substring(start);
+            File.WriteAllText(Path.Combine(m_session.SaveFolder, "BUCKET_DEFAULT.json"), "{\"ftue_first_play_complete\":true," + owned + "}");
+            File.WriteAllText(Path.Combine(m_session.SaveFolder, "BUCKET_XP_DATA.json"), "{\"xp_data\":" + xp + "}");
+            m_session.Run("frames 30", "tap", "frames 10", "send StartScreen OnChallengesPressed", "frames 10");
         }
 
         // Level 1 with every ball kept: 40 XP.
         private string WinLevel1(string cup, string ball)
         {
-            return Run("send Level1 Press", "tap", "seconds 1", "enter " + cup + " " + ball + " 30", "enter Finish " + cup,
+            return m_session.Run("send Level1 Press", "tap", "seconds 1", "enter " + cup + " " + ball + " 30", "enter Finish " + cup,
                 "seconds 3.5", "send m_starsWidget OnStarFinished 2", "seconds 1.5");
         }
 
@@ -77,18 +52,18 @@ namespace Game.Tests
             Assert.Equal(5, XPManager.Instance.GetLevel());
 
             // One item left: no reroll, so the one-screen flow; equipping asks for a video.
-            Run("send XPRewardScreen OnUnlockItemPressed", "seconds 1.5");
+            m_session.Run("send XPRewardScreen OnUnlockItemPressed", "seconds 1.5");
             Assert.False(Active("m_rerollButton"));
             Assert.True(Active("m_laterButton"));
             Assert.True(Active("m_equipButtonVideoIcon"));
-            Assert.DoesNotContain("Equipped", Run("send XPRewardScreen OnEquipPressed"));
-            string equip = Run("ad watched", "seconds 1.5");
+            Assert.DoesNotContain("Equipped", m_session.Run("send XPRewardScreen OnEquipPressed"));
+            string equip = m_session.Run("ad watched", "seconds 1.5");
             Assert.Contains("prize_awarded xp_level=5 product_id=balls_neon equip=1 later_shown=1", equip);
             Assert.Contains("pop XPRewardScreen", equip);
             Assert.True(InventoryItemManager.Instance.HasItem("balls_neon"));
             Assert.True(XPManager.Instance.HasUserHitLevelCap());
 
-            Run("send GameplayScreen OnGameOverQuitPressed", "seconds 2", "send Level1 Press", "tap", "seconds 1");
+            m_session.Run("send GameplayScreen OnGameOverQuitPressed", "seconds 2", "send Level1 Press", "tap", "seconds 1");
             Assert.Equal(30, Object.FindObjectsOfType<Ball>().Count(b => b.name == "BallNeon(Clone)"));
         }
 
@@ -99,18 +74,18 @@ namespace Game.Tests
             WinLevel1("cup_regular(Clone)", "Ball(Clone)");
             string first = Reward();
 
-            Run("send XPRewardScreen OnUnlockItemPressed", "seconds 1.5");
+            m_session.Run("send XPRewardScreen OnUnlockItemPressed", "seconds 1.5");
             Assert.True(Active("m_rerollButton"));
             Assert.False(Active("m_equipButton"));
-            Assert.Contains("showVideo(XPRewardScreen)", Run("send XPRewardScreen OnRerollPressed", "seconds 1"));
-            Run("ad watched", "send XPRewardScreen OnAdFinished1", "seconds 1.5");
+            Assert.Contains("showVideo(XPRewardScreen)", m_session.Run("send XPRewardScreen OnRerollPressed", "seconds 1"));
+            m_session.Run("ad watched", "send XPRewardScreen OnAdFinished1", "seconds 1.5");
             string item = Reward();
             Assert.NotEqual(first, item);
-            Assert.DoesNotContain("showVideo", Run("send XPRewardScreen OnRerollPressed", "seconds 1"));
+            Assert.DoesNotContain("showVideo", m_session.Run("send XPRewardScreen OnRerollPressed", "seconds 1"));
 
-            Run("send XPRewardScreen OnUnlockItemPressed", "seconds 1.5");
+            m_session.Run("send XPRewardScreen OnUnlockItemPressed", "seconds 1.5");
             Assert.False(Active("m_rerollButton"));
-            string close = Run("send XPRewardScreen OnClosePressed", "seconds 1.5");
+            string close = m_session.Run("send XPRewardScreen OnClosePressed", "seconds 1.5");
             Assert.Contains("prize_awarded xp_level=2 product_id=" + item + " equip=0", close);
             Assert.Contains("prize_reroll product_id_new=" + item + " product_id_old=" + first + " equip=0", close);
             Assert.True(InventoryItemManager.Instance.HasItem(item));
@@ -122,7 +97,7 @@ namespace Game.Tests
         {
             BootOnMap(0);
             WinLevel1("cup_regular(Clone)", "Ball(Clone)");
-            Run("send GameplayScreen OnGameOverQuitPressed", "seconds 2", "send ChallengeMapScreen OnFooterPreseed",
+            m_session.Run("send GameplayScreen OnGameOverQuitPressed", "seconds 2", "send ChallengeMapScreen OnFooterPreseed",
                 "send CustomiseScreen OnItemPressed cup_star", "send CustomiseScreen OnBackPressed", "frames 2");
 
             Assert.Equal("cup_star", LevelManager.Instance.GetCurrentCup().Identifier);
@@ -135,7 +110,7 @@ namespace Game.Tests
             Assert.True(equipped.transform.Find("m_equippedObject").gameObject.activeSelf);
             Assert.Equal("cup_star(Clone)", equipped.GetComponentInChildren<Cup>().name);
 
-            Run("send Level1 Press", "tap", "seconds 1");
+            m_session.Run("send Level1 Press", "tap", "seconds 1");
             Assert.NotNull(EngineHost.Find("cup_star(Clone)"));
         }
 
@@ -155,16 +130,16 @@ namespace Game.Tests
         public void TheFreePrizeShowsAfterTheSetLevelsAndItsVideoGivesAPrizeEquippedFree()
         {
             BootOnMap(0, "balls_neon");
-            Assert.DoesNotContain("Free prize!", Run("show"));
+            Assert.DoesNotContain("Free prize!", m_session.Run("show"));
             Core.Utils.SaveDataManager.SetInt(BucketGameplay.NUMBER_OF_LEVELS_SINCE_FREE_PRIZE_SHOWN, 5);
-            Run("send ChallengeMapScreen OnBackClicked", "frames 10", "send StartScreen OnChallengesPressed", "frames 10");
-            Assert.Contains("Free prize!", Run("show"));
+            m_session.Run("send ChallengeMapScreen OnBackClicked", "frames 10", "send StartScreen OnChallengesPressed", "frames 10");
+            Assert.Contains("Free prize!", m_session.Run("show"));
             Assert.Equal(0, Core.Utils.SaveDataManager.GetInt(BucketGameplay.NUMBER_OF_LEVELS_SINCE_FREE_PRIZE_SHOWN, 0));
 
             SpillzGameSettingsManager.Instance.GetGameSettings().xpSystemSettings.watchVideoToEquip = true;
-            Run("send m_freePrizePopUp OnWatchPressed", "ad watched", "seconds 1.5", "send XPRewardScreen OnUnlockItemPressed", "seconds 1.5");
+            m_session.Run("send m_freePrizePopUp OnWatchPressed", "ad watched", "seconds 1.5", "send XPRewardScreen OnUnlockItemPressed", "seconds 1.5");
             Assert.False(Active("m_equipButtonVideoIcon"));
-            Assert.Contains("Equipped balls_neon", Run("send XPRewardScreen OnEquipPressed", "seconds 1.5"));
+            Assert.Contains("Equipped balls_neon", m_session.Run("send XPRewardScreen OnEquipPressed", "seconds 1.5"));
         }
     }
 }
