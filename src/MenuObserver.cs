@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using System.IO;
 using Core.Utils;
 
 /// <summary>
 /// Holds the interests that menu parts register ("on screen X, when trigger T is OP value") and
-/// notifies an observer when a fired trigger meets one of its interests.
+/// notifies an observer of a met interest on its screen: at once when that screen is shown, else
+/// when it is next shown.
 /// </summary>
 public class MenuObserver : MonoSingleton<MenuObserver>
 {
@@ -39,6 +41,11 @@ public class MenuObserver : MonoSingleton<MenuObserver>
     /// </summary>
     private readonly Dictionary<string, Observer> m_observers = new Dictionary<string, Observer>();
 
+    /// <summary>
+    /// Met interests waiting for their screen to be shown.
+    /// </summary>
+    private readonly List<KeyValuePair<Observer, Interest>> m_met = new List<KeyValuePair<Observer, Interest>>();
+
     public static Interest GenerateInterest(ScreenID screen, Triggers trigger, Operator op, int value, object extra)
     {
         return new Interest { screen = screen, trigger = trigger, op = op, value = value, extra = extra };
@@ -55,10 +62,30 @@ public class MenuObserver : MonoSingleton<MenuObserver>
         {
             foreach (Interest interest in observer.interests)
             {
-                if (interest.trigger == trigger && interest.op == Operator.GREATER && value > interest.value)
+                if (interest.trigger == trigger && interest.op == Operator.GREATER && value > interest.value && !m_met.Exists(met => met.Value == interest))
                 {
-                    observer.observerInterface.Notify(interest.extra);
+                    m_met.Add(new KeyValuePair<Observer, Interest>(observer, interest));
                 }
+            }
+        }
+        NotifyMetOnShownScreen();
+    }
+
+    protected override void Update()
+    {
+        base.Update();
+        NotifyMetOnShownScreen();
+    }
+
+    private void NotifyMetOnShownScreen()
+    {
+        UI.Screen shown = MonoSingleton<UI.ScreenManager>.Instance.GetCurrentScreen();
+        foreach (KeyValuePair<Observer, Interest> met in m_met.ToArray())
+        {
+            if (shown != null && shown.name == Path.GetFileName(SpillzScreenManager.ScreenNames[(int)met.Value.screen]))
+            {
+                m_met.Remove(met);
+                met.Key.observerInterface.Notify(met.Value.extra);
             }
         }
     }

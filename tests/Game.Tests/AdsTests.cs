@@ -73,6 +73,7 @@ namespace Game.Tests
             DailyChallenges.Instance.Touch();
             int threshold = settings.dailyChallengeSettings.challengesBeforePopup;
             string today = DateTime.Now.ToLongDateString();
+            SpillzScreenManager.PushScreen(ScreenID.CHALLENGES_MAP_SCREEN);
 
             MenuObserver.Instance.FireTrigger(MenuObserver.Triggers.TIMES_HIGHSCORE_BEATEN, threshold + 5);
             MenuObserver.Instance.FireTrigger(MenuObserver.Triggers.COMPLETED_CHALLENGE, threshold);

@@ -74,15 +74,30 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GoNowOnTheDailyPopupPlaysTodaysChallenge()
+        public void AfterTheSetWinsThePopupShowsOnTheMapAndGoNowPlaysTodaysChallengeWithOneCup()
         {
-            int count = SpillzGameSettingsManager.Instance.GetGameSettings().dailyChallengeSettings.challengesBeforePopup;
-            Run(TO_START);
-            MenuObserver.Instance.FireTrigger(MenuObserver.Triggers.COMPLETED_CHALLENGE, count + 1);
-            string go = Run("frames 1|show|send PopUpDailyChallenge OnGoNowPressed");
-            Assert.Contains("[Show] PopUpDailyChallenge", go);
-            Assert.Contains("replace GameplayScreen", go);
-            Assert.Equal(LevelManager.GameMode.DAILY_CHALLENGE, LevelManager.Instance.GetGameMode());
+            // Three wins are saved; the next one passes challengesBeforePopup (3).
+            PlayerSession session = new PlayerSession(tutorialDone: true);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(session.SaveFolder, "PlayerPrefs.json"), "{\"challenges_beaten\":3}");
+            session.Run((TO_START + "|send StartScreen OnChallengesPressed|frames 10|send Level1 Press|frames 5|send m_starRequirement OnStartPressed|tap|seconds 1"
+                + "|enter cup_regular(Clone) Ball(Clone) 30|enter Finish cup_regular(Clone)|seconds 3.5|send Star2 AnimEventOnFinish|seconds 1").Split('|'));
+            Assert.DoesNotContain("PopUpDailyChallenge", session.Run("show"));
+
+            string map = session.Run("send GameplayScreen OnGameOverQuitPressed", "frames 5", "show");
+            Assert.Contains("[Show] PopUpDailyChallenge", map.Substring(map.IndexOf("[Show] ChallengeMapScreen", StringComparison.Ordinal)));
+            string go = session.Run(("send PopUpDailyChallenge OnGoNowPressed|" + PLAY).Split('|'));
+            Assert.Contains("daily_challenge_stats score=22", go);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<Cup>());
+        }
+
+        [Fact]
+        public void RetryFromTheResultPanelAfterAWatchedAdPlaysTodaysChallengeAgainWithOneCup()
+        {
+            Run(TO_START + "|send m_dailyPlayButton Press|" + PLAY);
+            string retry = Run("send m_dailyChallengeEnd OnRetryPressed|ad watched|" + PLAY);
+            Assert.Contains("replace GameplayScreen", retry);
+            Assert.Contains("daily_challenge_stats score=22", retry);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<Cup>());
         }
     }
 }

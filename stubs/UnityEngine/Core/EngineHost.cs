@@ -142,11 +142,13 @@ namespace UnityEngine
             Broadcast("LateUpdate");
             Broadcast("OnGUI");
             Coroutines.Run(true);
-            foreach (Object o in s_pendingDestroy.ToArray())
+            // What OnDestroy queues during the pass is destroyed in it too, as in Unity.
+            while (s_pendingDestroy.Count > 0)
             {
+                Object o = s_pendingDestroy[0];
+                s_pendingDestroy.RemoveAt(0);
                 DestroyNow(o);
             }
-            s_pendingDestroy.Clear();
         }
 
         internal static IEnumerable<GameObject> SceneObjects() => s_objects.ToArray();
