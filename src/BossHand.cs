@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Boss of a boss level (one with boss settings): every m_smashInterval seconds it smashes the
-/// standing shape nearest the cup within the target area.
+/// standing shape nearest the cup within the target area, while shapes may be tapped and until the
+/// level finishes.
 /// </summary>
 public class BossHand : BaseBehaviour
 {
@@ -15,6 +16,8 @@ public class BossHand : BaseBehaviour
     private float m_targetArea;
     private Cup m_cup;
     private float m_timer;
+    private bool m_interactionAllowed;
+    private bool m_levelFinished;
 
     public void Configure(SpillzServerObjects.SpillzLevel.BossSettings settings, Shape[] shapes, float bossTargetArea, Cup cup)
     {
@@ -29,10 +32,34 @@ public class BossHand : BaseBehaviour
         m_cup = cup;
     }
 
+    protected override void Awake()
+    {
+        base.Awake();
+        GameplayEvents.SetInteraction += HandleInteraction;
+        GameplayEvents.LevelFinished += HandleLevelFinished;
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        GameplayEvents.SetInteraction -= HandleInteraction;
+        GameplayEvents.LevelFinished -= HandleLevelFinished;
+    }
+
+    private void HandleInteraction(bool allowInteraction)
+    {
+        m_interactionAllowed = allowInteraction;
+    }
+
+    private void HandleLevelFinished()
+    {
+        m_levelFinished = true;
+    }
+
     protected override void Update()
     {
         base.Update();
-        if (m_cup == null || m_settings == null)
+        if (m_cup == null || m_settings == null || !m_interactionAllowed || m_levelFinished)
         {
             return;
         }

@@ -21,7 +21,8 @@ public class EndlessCupSelectionScreen : UI.Screen
     public void OnCupSelected(string cupId)
     {
         int index = Array.FindIndex(LevelManager.Instance.GetCups(), cup => cup.Identifier == cupId);
-        if (index < 0)
+        // Only an owned cup can be chosen, as everywhere else.
+        if (index < 0 || !InventoryItemManager.Instance.HasItem(cupId))
         {
             return;
         }

@@ -68,17 +68,20 @@ namespace Game.Tests
         [Fact]
         public void ALevelPlayedToZeroStarsFailsCountsTheFailAndKeepsNoStars()
         {
-            SetStars("2");
-            StartLevel(2);
+            // Level 5 is a boss level: its hand smashes shapes (a haptic each) only between Start and Finish.
+            SetStars("3,3,3,3");
+            Assert.DoesNotContain("LIGHT_IMPACT", Run("send StartScreen OnChallengesPressed", "frames 10", "send Level5 Press", "seconds 4"));
+            Assert.Contains("LIGHT_IMPACT", Run("send m_starRequirement OnStartPressed", "tap", "seconds 4"));
             string end = Finish(30, 27);
+            Assert.DoesNotContain("LIGHT_IMPACT", end);
             Assert.Contains("m_completedText: Level failed", end);
             Assert.Contains("status=failed", end);
             Assert.Contains("stars=0", end);
 
             string map = Run("seconds 2", "send GameplayScreen OnGameOverQuitPressed", "frames 5", "show");
-            Assert.Contains("Level2: 2 \n", map.Replace("\r", ""));
-            Assert.Equal("2", PlayerPrefs.GetString("challenge_stars_cup_regular"));
-            Assert.Equal(1, Core.Utils.SaveDataManager.GetInt(BucketGameplay.LEVEL_FAILS, "1"));
+            Assert.Contains("Level5: 5 \n", map.Replace("\r", ""));
+            Assert.Equal("3,3,3,3", PlayerPrefs.GetString("challenge_stars_cup_regular"));
+            Assert.Equal(1, Core.Utils.SaveDataManager.GetInt(BucketGameplay.LEVEL_FAILS, "4"));
         }
 
         [Fact]

@@ -13,13 +13,14 @@ namespace Game.Tests
         private const string CUP = "cup_regular(Clone)";
         private PlayerSession m_session;
 
-        // From the start screen (tutorial done) into endless with the 30 spawned balls in the cup.
+        // From the start screen (tutorial done) into endless with the 30 spawned balls in the cup;
+        // cup_star, a store cup not owned, is refused on the way, so the owned cup_regular plays.
         private GameplayScreen StartEndless()
         {
             GameServer.Reset();
             m_session = new PlayerSession(tutorialDone: true);
             m_session.Run("frames 30", "tap", "frames 30", "send StartScreen OnEndlessModePressed", "frames 10",
-                "send EndlessCupSelectionScreen OnPlayPressed", "frames 40", "enter " + CUP + " Ball(Clone) 30");
+                "send EndlessCupSelectionScreen OnCupSelected cup_star", "send EndlessCupSelectionScreen OnPlayPressed", "frames 40", "enter " + CUP + " Ball(Clone) 30");
             return Object.FindObjectOfType<GameplayScreen>();
         }
 
@@ -44,6 +45,7 @@ namespace Game.Tests
         public void ARunToGameOverSavesTheNewBestAndTheStartScreenShowsIt()
         {
             StartEndless();
+            Assert.Equal("cup_regular", SpillzSaveManager.Instance.GetActiveCup());
             EndlessArena arena = Object.FindObjectOfType<EndlessArena>();
             int blocks = arena.GetComponentsInChildren<EndlessBlock>().Length;
             m_session.Run("tilt 0.5", "frames 2");
