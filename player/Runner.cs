@@ -28,6 +28,7 @@ namespace Player
         {
             Directory.CreateDirectory(saveFolder);
             EngineHost.Reset(saveFolder);
+            Facebook.Unity.FB.Relaunch();
             m_out.WriteLine("[Player] save folder " + saveFolder);
 
             UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Gameplay/CameraTracker"));
@@ -93,6 +94,9 @@ namespace Player
                     break;
                 case "tilt":
                     EngineHost.Acceleration = new Vector3(float.Parse(parts[1], CultureInfo.InvariantCulture), 0f, 0f);
+                    // The frames of one physics step, in which Accelerometer tilts the gravity.
+                    EngineHost.RunSeconds(Time.fixedDeltaTime);
+                    m_out.WriteLine("[Player] gravity " + Physics2D.gravity);
                     break;
                 case "online":
                     EngineHost.Online = true;
@@ -169,9 +173,18 @@ namespace Player
             EngineHost.RunFrames(1);
         }
 
-        /// <summary>What the ad network reports on the provider: watched, skipped, failed, interstitial.</summary>
+        /// <summary>
+        /// What the ad network reports on the provider: watched, skipped, failed, interstitial; a
+        /// video outcome also answers the last showVideo of the Android activity.
+        /// </summary>
         private void Ad(string outcome)
         {
+            if (outcome != "interstitial" && AndroidJavaObject.PendingVideo != null)
+            {
+                AnswerVideo(AndroidJavaObject.PendingVideo, outcome == "watched" ? Core.Ads.AdsManager.VideoResult.Finished
+                    : outcome == "skipped" ? Core.Ads.AdsManager.VideoResult.Skipped : Core.Ads.AdsManager.VideoResult.Failed);
+                AndroidJavaObject.PendingVideo = null;
+            }
             Core.Ads.AdsProviderBase provider = Core.Ads.AdsManager.Instance.GetAdProvider();
             switch (outcome)
             {
@@ -193,6 +206,34 @@ namespace Player
                     break;
             }
             EngineHost.RunFrames(1);
+        }
+
+        /// <summary>
+        /// The activity calls back on the object it was handed: the callback the game holds for that
+        /// video, with the result, or (watched only) without one. GameplayScreen1 and GameplayScreen2
+        /// are the continue and the bonus spin of the GameplayScreen.
+        /// </summary>
+        private void AnswerVideo(string video, Core.Ads.AdsManager.VideoResult result)
+        {
+            GameObject target = EngineHost.Find(video) ?? EngineHost.Find(video.Substring(0, video.Length - 1));
+            if (target == null)
+            {
+                return;
+            }
+            m_out.WriteLine("[Player] video " + video + ": " + result);
+            if (target.GetComponent<PopUpExtraBalls>() != null)
+            {
+                target.SendMessage("OnAdFinished", result);
+            }
+            else if (target.GetComponent<GameplayScreen>() != null && video != target.name)
+            {
+                target.SendMessage(video.EndsWith("1") ? "OnAdResult" : "OnBonusSpinResult", result);
+            }
+            else if (result == Core.Ads.AdsManager.VideoResult.Finished)
+            {
+                target.SendMessage(target.GetComponent<XPRewardScreen>() != null ? "OnAdFinished1"
+                    : target.GetComponent<GameplayScreen>() != null ? "OnSpoutReturnAd" : "OnAdFinished");
+            }
         }
 
         /// <summary>device ar | device camera granted|denied | device surface detected|lost | device platform placed</summary>

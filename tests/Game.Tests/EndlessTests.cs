@@ -75,7 +75,7 @@ namespace Game.Tests
             LoseBalls(30);
             Assert.Contains("showVideo(GameplayScreen1)", m_session.Run("send GameplayScreen OnContinuePressed"));
             Assert.True(EngineHost.Find("m_endlessOverUI").activeSelf);
-            m_session.Run("send GameplayScreen OnContinueUsed", "frames 60");
+            m_session.Run("ad watched", "frames 60");
             Assert.Null(EngineHost.Find("m_endlessOverUI"));
             Assert.Equal(15, Object.FindObjectsOfType<Ball>().Length);
 

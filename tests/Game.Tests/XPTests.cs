@@ -78,7 +78,7 @@ namespace Game.Tests
             Assert.True(Active("m_rerollButton"));
             Assert.False(Active("m_equipButton"));
             Assert.Contains("showVideo(XPRewardScreen)", m_session.Run("send XPRewardScreen OnRerollPressed", "seconds 1"));
-            m_session.Run("ad watched", "send XPRewardScreen OnAdFinished1", "seconds 1.5");
+            m_session.Run("ad watched", "seconds 1.5");
             string item = Reward();
             Assert.NotEqual(first, item);
             Assert.DoesNotContain("showVideo", m_session.Run("send XPRewardScreen OnRerollPressed", "seconds 1"));
@@ -122,7 +122,8 @@ namespace Game.Tests
             widget.Configure(449, 0);
             widget.AnimEventGiveXP();
             Assert.Equal(44, XPManager.Instance.GetXP());
-            widget.OnAdFinished();
+            widget.OnDoubleXPPressed();
+            m_session.Run("ad watched");
             Assert.Equal(88, XPManager.Instance.GetXP());
         }
 

@@ -83,6 +83,13 @@ namespace Facebook.Unity
             onInitComplete();
         }
 
+        /// <summary>A new launch of the app: the SDK is not initialised and nobody is logged in.</summary>
+        public static void Relaunch()
+        {
+            IsInitialized = false;
+            AccessToken.CurrentAccessToken = null;
+        }
+
         public static void ActivateApp()
         {
         }

@@ -8,6 +8,9 @@ namespace UnityEngine
     {
         private string m_name;
 
+        /// <summary>The object name of the last showVideo the activity received and that is not answered yet.</summary>
+        public static string PendingVideo;
+
         public AndroidJavaObject(string className, params object[] args)
         {
             m_name = className.Substring(className.LastIndexOf('.') + 1);
@@ -16,6 +19,10 @@ namespace UnityEngine
         public void Call(string methodName, params object[] args)
         {
             Log(methodName, args);
+            if (methodName == "showVideo")
+            {
+                PendingVideo = (string)args[0];
+            }
         }
 
         public T Call<T>(string methodName, params object[] args)

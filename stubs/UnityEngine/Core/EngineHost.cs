@@ -35,6 +35,7 @@ namespace UnityEngine
             }
             s_objects.Clear();
             s_pendingDestroy.Clear();
+            AndroidJavaObject.PendingVideo = null;
             Coroutines.Clear();
             Resources.Clear();
             Time.Reset();
