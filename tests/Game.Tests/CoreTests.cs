@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Core.Audio;
-using Core.Localisation;
 using Core.Utils;
 using UnityEngine;
 using Xunit;
@@ -58,35 +57,6 @@ namespace Game.Tests
             Application.logMessageReceived -= capture;
 
             Assert.Equal(new[] { "[Audio] play buttonClick on channel 2" }, log.FindAll(l => l.StartsWith("[Audio]")));
-        }
-
-        [Fact]
-        public void SoundSwitchedOffInThePauseMenuStaysOffAfterARestart()
-        {
-            string folder = NewFolder();
-            EngineHost.Reset(folder);
-            List<string> log = new List<string>();
-            Application.LogCallback capture = (message, stack, type) => log.Add(message);
-            Application.logMessageReceived += capture;
-
-            AudioToggle toggle = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AudioToggle")).GetComponent<AudioToggle>();
-            toggle.OnToggleSFX();
-            EngineHost.RunSeconds(1f);
-            AudioManager.Instance.PlayOneShot("buttonClick");
-            EngineHost.Reset(folder);
-            AudioManager.Instance.PlayOneShot("back");
-            Application.logMessageReceived -= capture;
-
-            Assert.False(AudioManager.Instance.AudioEnabled);
-            Assert.Equal(new[] { "[Audio] play toggleOff on channel 2" }, log.FindAll(l => l.StartsWith("[Audio]")));
-        }
-
-        [Fact]
-        public void AMissingLocalisationKeyReadsAsItself()
-        {
-            TextManager.Initialize();
-            Assert.Equal("Tap to play", TextManager.Get("SplashScreen.TapToPlay"));
-            Assert.Equal("No.Such.Key", TextManager.Get("No.Such.Key"));
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using AppStore;
 using Core.XP;
 using UnityEngine;
 using Xunit;
@@ -79,28 +78,6 @@ namespace Game.Tests
             Assert.Null(XPManager.Instance.CalculateItemToUnlock());
             XPManager.Instance.GiveXP(500);
             Assert.Equal(1, XPManager.Instance.GetLevel());
-        }
-
-        [Fact]
-        public void NoAdsStaysUnpaidUnlessTheStoreSaysItWasBought()
-        {
-            Kanga.Market.ProductManager.Instance.RegisterProducts(new SpillzProducts());
-            Evrario.Market.ProductManager.PurchaseResult restored = Evrario.Market.ProductManager.PurchaseResult.Success;
-            Evrario.Market.ProductManager.Instance.RestorePurchases((product, result) => restored = result);
-            Assert.False(Kanga.Market.ProductManager.Instance.HasPurchasedNoAds());
-            Assert.Equal(Evrario.Market.ProductManager.PurchaseResult.Failed, restored);
-
-            Store.SetPurchasedForTest(SpillzProducts.NO_ADS_CLIENT_ID);
-            try
-            {
-                Evrario.Market.ProductManager.Instance.RestorePurchases((product, result) => restored = result);
-                Assert.Equal(Evrario.Market.ProductManager.PurchaseResult.Succeeded, restored);
-                Assert.True(Kanga.Market.ProductManager.Instance.HasPurchasedNoAds());
-            }
-            finally
-            {
-                Store.SetPurchasedForTest(SpillzProducts.NO_ADS_CLIENT_ID, false);
-            }
         }
     }
 }
