@@ -47,6 +47,15 @@ public class Ball : SpillzBaseBehaviour
             m_defaultLinearDrag = m_rigidBody2D.drag;
         }
 
+        // Each ball takes its own copies of its physics materials, so InTheCup and OutOfTheCup
+        // change this ball alone and not every ball sharing the asset.
+        if (m_rigidBody2D != null && m_rigidBody2D.sharedMaterial != null)
+            m_rigidBody2D.sharedMaterial = Instantiate(m_rigidBody2D.sharedMaterial);
+        if (m_coll != null && m_coll.sharedMaterial != null)
+            m_coll.sharedMaterial = Instantiate(m_coll.sharedMaterial);
+        if (m_pollyColl != null && m_pollyColl.sharedMaterial != null)
+            m_pollyColl.sharedMaterial = Instantiate(m_pollyColl.sharedMaterial);
+
         // A ball with no UI image is treated as the AR variant, which keeps a bounciness modifier
         // of 1.
         m_isAR = (m_ballImage == null);
@@ -182,8 +191,8 @@ public class Ball : SpillzBaseBehaviour
             if ( m_coll)
             {
                 m_coll.enabled = false;
-                // Shared materials are changed, so every collider using the same asset is
-                // affected, and bounciness includes the per-level modifier.
+                // The ball's own material copies are changed, and bounciness includes the
+                // per-level modifier.
                 m_coll.sharedMaterial.bounciness = m_settings.gamePlaySettings.ballSettings[ballTypeIndex].inCupBounciness * m_bouncinessModifier;
                 m_coll.sharedMaterial.friction = m_settings.gamePlaySettings.ballSettings[ballTypeIndex].inCupFriction;
                 m_coll.enabled = true;

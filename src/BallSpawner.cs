@@ -67,7 +67,7 @@ public class BallSpawner : BaseBehaviour
             // [-50,50] and y in [-20,20].
             pos.x = Random.Range(-rect.sizeDelta.x * 0.5f, rect.sizeDelta.x * 0.5f);
             pos.y =  Random.Range(-rect.sizeDelta.y * 0.5f, rect.sizeDelta.y * 0.5f);
-            ball.transform.position = transform.TransformPoint(transform.localPosition + pos);
+            ball.transform.position = transform.TransformPoint(pos);
 
             if (m_spawnWithVFX)
             {

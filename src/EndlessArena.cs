@@ -549,6 +549,9 @@ public class EndlessArena : Arena
             m_blocksInPlay.Add(block);
             newTopBlock = block;
         }
+        // Update compares the cup's local y with the stack top, which sits this far above the
+        // container's origin.
+        m_stackHeight += localTopBlockPos.y;
         // If the cup is not above the base, the loop never runs, and this index and newTopBlock
         // would both be empty.
         m_bottomBlock = m_blocksInPlay[0];

@@ -44,6 +44,7 @@ public class FtueLevel : Level
     State m_state;
 
     Transform m_messageBoxContainer;
+    Coroutine m_forceCloseBox;
 
     public void SetMessageBoxContainer (Transform messageBoxContainer)
     {
@@ -213,12 +214,12 @@ public class FtueLevel : Level
 
         // If the player does not close the box, it is removed after 3 seconds with the same result
         // as closing it.
-        StartCoroutine(ForceCloseBox());
+        m_forceCloseBox = StartCoroutine(ForceCloseBox());
     }
 
     /// <summary>
-    /// Matches RetryMessageBoxClosed; either path sets RETRY_FIRST_BLOCK, and the other path still
-    /// runs if it comes second.
+    /// Matches RetryMessageBoxClosed; either path sets RETRY_FIRST_BLOCK, and closing the box first
+    /// stops this one.
     /// </summary>
     IEnumerator ForceCloseBox()
     {
@@ -234,6 +235,7 @@ public class FtueLevel : Level
 
     void RetryMessageBoxClosed()
     {
+        StopCoroutine(m_forceCloseBox);
         RemoveFtueMessageBox();
 
         CreateFtueHand();

@@ -215,6 +215,7 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
 
     private float m_challengeTimer = 0f;
     private bool m_shouldDecreaseTimer = false;
+    private bool m_timerRunningWhenPaused = false;
     private bool m_tenSecondsWarningShown = false;
     private bool m_canCancelTimerWarningAnim = false;
     private bool m_alreadyPlayedNewHighScoreAnim;
@@ -1767,6 +1768,7 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
             timerAnimator.speed = speed;
             m_warningIndex = m_warningTimer;
             m_shouldDecreaseTimer = false;
+            m_timerRunningWhenPaused = false;
             RestartTimerAnimation();
             m_challengeTimer = MonoSingleton<LevelManager>.Instance.GetLevelRequiredTimeInSeconds(m_isAR, MonoSingleton<LevelManager>.Instance.GetCurrentLevelIndex());
             if(m_isAR)
@@ -1999,12 +2001,21 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
     private void HandleGamePaused(bool paused)
     {
         // Paused runs stop updating the ball count and distance. Timed levels also freeze the
-        // countdown.
+        // countdown, and resuming restarts it only if it was running when paused.
         m_stopCounting = paused;
 
         if (MonoSingleton<LevelManager>.Instance.GetChallengeLevelGameType() == LevelManager.ChallengeLevelGameType.TIMED)
         {
-            m_shouldDecreaseTimer = !paused;
+            if (paused)
+            {
+                m_timerRunningWhenPaused = m_shouldDecreaseTimer;
+                m_shouldDecreaseTimer = false;
+            }
+            else if (m_timerRunningWhenPaused)
+            {
+                m_shouldDecreaseTimer = true;
+                m_timerRunningWhenPaused = false;
+            }
         }
     }
 

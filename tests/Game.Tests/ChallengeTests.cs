@@ -91,7 +91,7 @@ namespace Game.Tests
             Assert.Contains("m_timerText: 30", StartLevel(4));
 
             string counting = Run("send m_timerGameObject StartTimer", "seconds 15", "show");
-            Assert.Contains("m_timerDisplayText: 14", counting);
+            Assert.Contains("m_timerDisplayText: 15", counting);
             Assert.DoesNotContain("play countDown", counting);
 
             string over = Run("seconds 16", "show");
@@ -126,6 +126,20 @@ namespace Game.Tests
             Assert.Contains("level_skipped level_id=level_02 level_number=1", watched);
             Assert.Contains("[Show] ChallengeMapScreen", watched);
             Assert.Equal("2,0", PlayerPrefs.GetString("challenge_stars_cup_regular"));
+        }
+
+        [Fact]
+        public void APauseOnATimedLevelResumesTheCountdownOnlyIfItWasRunning()
+        {
+            SetStars("3,3,3");
+            StartLevel(4);
+            string resumed = Run("send m_timerGameObject StartTimer", "seconds 5", "send GameplayScreen OnPausePressed", "seconds 5",
+                "send GameplayScreen OnPauseClose", "seconds 5", "show");
+            Assert.Contains("m_timerDisplayText: 20", resumed);
+
+            // A level finished in time stays finished through a pause: the countdown does not restart.
+            Assert.Contains("status=completed", Finish(30, 10));
+            Assert.DoesNotContain("play timesUp", Run("send GameplayScreen OnPausePressed", "send GameplayScreen OnPauseClose", "seconds 31"));
         }
     }
 }

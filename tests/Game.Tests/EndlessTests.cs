@@ -72,13 +72,21 @@ namespace Game.Tests
         public void AContinueClearsTheBlocksAndRefillsTheCupFreeAfterNoAdsElseAfterTheVideo()
         {
             StartEndless();
+            Fall(450f);
+            Fall(450f);
             LoseBalls(30);
             Assert.Contains("showVideo(GameplayScreen1)", m_session.Run("send GameplayScreen OnContinuePressed"));
             Assert.True(EngineHost.Find("m_endlessOverUI").activeSelf);
             m_session.Run("ad watched", "frames 60");
             Assert.Null(EngineHost.Find("m_endlessOverUI"));
             Assert.Equal(15, Object.FindObjectsOfType<Ball>().Length);
+            // The new stack is built from the fallen bottom block up to the old cup (4 blocks) and
+            // grows no further while the new cup rests above it.
+            Assert.Equal(4, Object.FindObjectOfType<EndlessArena>().GetComponentsInChildren<EndlessBlock>().Length);
 
+            // The first ball into the cup takes the in-cup bounce alone; the balls outside keep theirs.
+            m_session.Run("enter " + CUP + " Ball(Clone) 1");
+            Assert.Single(Object.FindObjectsOfType<Ball>(), ball => ball.GetComponent<Rigidbody2D>().sharedMaterial.bounciness == 0.3f);
             m_session.Run("enter " + CUP + " Ball(Clone) 15");
             LoseBalls(15);
             Assert.Contains("continue_used=True", m_session.Log);

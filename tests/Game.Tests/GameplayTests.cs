@@ -32,5 +32,22 @@ namespace Game.Tests
             Assert.Equal(30, generated.level.GetStarRequirement(2));
             Assert.Equal(5, generated.GetComponentsInChildren<EndlessBlock>().Length);
         }
+
+        [Fact]
+        public void BallsSpawnInsideTheSpawnersRectWhereverItSitsInTheCup()
+        {
+            Arena arena = LevelManager.Instance.LoadChallengeLevel(0, -1, false);
+            RectTransform spawner = (RectTransform)arena.spawner.transform;
+            spawner.localPosition = new Vector3(30f, 40f, 0f);
+            EngineHost.RunSeconds(1f);
+
+            Ball[] balls = Object.FindObjectsOfType<Ball>();
+            Assert.Equal(30, balls.Length);
+            foreach (Ball ball in balls)
+            {
+                Vector3 offset = ball.transform.position - spawner.position;
+                Assert.True(Mathf.Abs(offset.x) <= spawner.sizeDelta.x / 2f && Mathf.Abs(offset.y) <= spawner.sizeDelta.y / 2f, offset.ToString());
+            }
+        }
     }
 }

@@ -77,12 +77,18 @@ namespace Game.Tests
             Assert.DoesNotContain("GameplayScreen", next);
         }
 
-        [Fact]
-        public void TooFewBallsReloadTheTutorialForAGuidedSecondAttempt()
+        // The first attempt from the launch to the last shape smashed.
+        private void PlayFirstAttempt()
         {
             m_session.Run("frames 30", "tap", "seconds 1", "send FtueLevel(Clone) AnimEventStartIntro", "send Shape1 OnMouseDown",
                 "send FtueLevel(Clone) AnimEventStartSmashRestFreeForAll", "send Shape2 OnMouseDown", "send Shape3 OnMouseDown",
                 "send Shape4 OnMouseDown");
+        }
+
+        [Fact]
+        public void TooFewBallsReloadTheTutorialForAGuidedSecondAttempt()
+        {
+            PlayFirstAttempt();
             FtueLevel first = Object.FindObjectOfType<FtueLevel>();
 
             string failed = FinishWithBallsLeft(21);
@@ -113,6 +119,18 @@ namespace Game.Tests
             Assert.Contains("tutorial_played", FinishWithBallsLeft(5));
             Assert.True(FtueSystem.Instance.GetFtueFirstPlayComplete());
             Assert.DoesNotContain("Exception", m_session.Log);
+        }
+
+        [Fact]
+        public void ARetryBoxClosedByHandDoesNotTakeTheGuideBackAfterTheFirstSmash()
+        {
+            PlayFirstAttempt();
+            FinishWithBallsLeft(21);
+            m_session.Run("send FtueLevel(Clone) AnimEventStartRetrySecondAttempt", "send FtueMessageBox(Clone) OnClosePressed",
+                "send Shape1 OnMouseDown", "seconds 3.5");
+            Assert.Equal(ShapePosition("Shape2"), HandPosition());
+            m_session.Run("send Shape2 OnMouseDown", "send Shape3 OnMouseDown");
+            Assert.Null(EngineHost.Find("Shape3"));
         }
     }
 }
