@@ -102,7 +102,7 @@ public class Accelerometer : MonoSingleton<Accelerometer>
             Vector2 gravDir = Physics2D.gravity;
             // Only the sign of vertical gravity is kept; it is rebuilt as ±9.8, so the x part
             // never builds up over steps.
-            gravDir = Vector3.Normalize(gravDir);
+            gravDir = Vector3.Normalize(new Vector2(0f, gravDir.y));
             Physics2D.gravity = new Vector2(m_dir.x, gravDir.y * NORMAL_GRAVITY_SCALE);
         }
     }

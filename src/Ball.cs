@@ -121,10 +121,9 @@ public class Ball : SpillzBaseBehaviour
         }
         if (m_rigidBody)
         {
-            // Only x and y are converted, so adding velocity to a 3D body resets its z velocity to
-            // 0.
-            Vector2 velocity = m_rigidBody.velocity;
-            velocity += dVel;
+            // Only x and y change; the 3D body keeps its z velocity.
+            Vector3 velocity = m_rigidBody.velocity;
+            velocity += (Vector3)dVel;
             m_rigidBody.velocity = velocity;
         }
     }

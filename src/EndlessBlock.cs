@@ -144,10 +144,10 @@ public class EndlessBlock : BaseBehaviour
     /// </summary>
     public IEnumerator PopAllBlocks()
     {
-        for (int i = m_shapes.Count - 1; i >= 0; i--)
+        for (int i = m_shapes.Count - 1; i >= 0; i = Mathf.Min(i, m_shapes.Count) - 1)
         {
             // This goes backwards because Tapped may call ShapeDestoryed, which removes the shape
-            // from m_shapes.
+            // from m_shapes; shapes destroyed meanwhile shorten the list, so the index follows it.
             m_shapes[i].Tapped(false);
             // Yielding every other shape pops about two shapes per frame.
             if (i % 2 == 0)

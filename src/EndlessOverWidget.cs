@@ -193,10 +193,13 @@ public class EndlessOverWidget : BaseBehaviour
 		{
 			SendDoubleXPPressedAnalytics();
 
-			AndroidJavaObject activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
-			// The GameObject name is passed to the Android activity's showVideo call, so renaming
-			// the object changes that argument.
-			activity.Call("showVideo", gameObject.name);
+			using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			using (AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity"))
+			{
+				// The GameObject name is passed to the Android activity's showVideo call, so renaming
+				// the object changes that argument.
+				activity.Call("showVideo", gameObject.name);
+			}
 		}
 	}
 

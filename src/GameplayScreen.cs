@@ -294,6 +294,7 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
         AREvents.PlatformPlaced -= HandlePlatformPlacedEvent;
         GameplayEvents.ShapePressed -= HandleShapePressed;
         KangaEvents.GameSettingsUpdated -= HandleRecievedGameSettings;
+        GameplayEvents.GamePaused -= HandleGamePaused;
 
         GameplayEvents.ShowNoConnection -= ShowPopUpNoConnection;
     }
@@ -1143,9 +1144,8 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
         }
 
         m_distanceTravelled.text = m_distance + "m";
-        // While the arena distance is beyond the stored best, the label keeps showing the old
-        // best. Otherwise it shows the current distance.
-        m_highScoreText.text = string.Format(TextManager.Get("GameplayScreen.HighscoreEndlessText"), arena.GetDistance() > m_bestDistance ? m_bestDistance : m_distance);
+        // The label shows the stored best until this run passes it, then the current distance.
+        m_highScoreText.text = string.Format(TextManager.Get("GameplayScreen.HighscoreEndlessText"), m_distance > m_bestDistance ? m_distance : m_bestDistance);
 
         // Requires a previous best above zero, so the very first endless run never plays the
         // new-record effect. m_alreadyPlayedNewHighScoreAnim limits it to once per run.
@@ -1317,9 +1317,8 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
         EndlessArena arena = (EndlessArena) m_arena;
         RemoveFtueHand();
 
-        // Compares the raw arena distance, which runs one metre ahead of m_distance, with the
-        // best. A run that ties the best by the displayed metre can still count as beaten here.
-        if (arena.GetDistance() > m_bestDistance)
+        // Compares the displayed distance, which becomes the new best, with the best.
+        if (m_distance > m_bestDistance)
         {
             int times_beaten = SaveDataManager.GetInt(KEY_TIMES_BEATEN, 0);
             times_beaten++;
@@ -1683,7 +1682,6 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
             m_popupShareMoment = null;
         }
 
-        IncrementGamesPlayed();
         if(gameObject.activeInHierarchy)
         {
             // StartCoroutine fails on an inactive object, so the retry guard is skipped when the
@@ -2301,6 +2299,9 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
 
     public void LeaderboardFail(Hashtable error)
     {
+        // Without the leaderboard, the personal best still gets its marker.
+        CreateSingleMilestone();
+        ReorderPauseMenu();
     }
 
     #endregion Leaderboard Methods

@@ -226,8 +226,7 @@ public class PopUpExtraBalls : SpillzBaseBehaviour {
     }
 
     /// <summary>
-    /// m_watchedVideo is never reset, so after one watched video later closes report "watch_vid"
-    /// too.
+    /// m_watchedVideo holds until the popup closes, so that close reports "watch_vid".
     /// </summary>
     private void HandleAdFinished()
     {
@@ -294,6 +293,7 @@ public class PopUpExtraBalls : SpillzBaseBehaviour {
     void Close()
     {
         SendAnalytics();
+        m_watchedVideo = false;
         GameplayEvents.SendShapeInteractionEvent(true);
         this.gameObject.SetActive(false);
     }

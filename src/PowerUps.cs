@@ -47,8 +47,8 @@ public class PowerUps : MonoSingleton<PowerUps>
 
         cup.ActivateLid();
 
-        // Subscribing while the same handler is already subscribed adds it twice;
-        // ClearShapePressedEvents removes one entry per handler, so the handler could fire again.
+        // Removed first, so a second activation before the first press subscribes it only once.
+        GameplayEvents.ShapePressed -= CupLidFirstBlockPopped;
         GameplayEvents.ShapePressed += CupLidFirstBlockPopped;
 
         m_gamePlayScreen.RevealPowerupTimer();
@@ -92,6 +92,7 @@ public class PowerUps : MonoSingleton<PowerUps>
 
         cup.ActivateLowGravity();
 
+        GameplayEvents.ShapePressed -= LowGravityFirstBlockPopped;
         GameplayEvents.ShapePressed += LowGravityFirstBlockPopped;
 
         m_gamePlayScreen.RevealPowerupTimer();
@@ -109,7 +110,7 @@ public class PowerUps : MonoSingleton<PowerUps>
 
     private void LowGravityTimerExpired()
     {
-        Cup cup = m_arena.cup.gameObject.GetComponent<Cup>();
+        Cup cup = m_arena.cup;
         // The cup may already be destroyed when the timer ends; Unity's overloaded bool check
         // catches that.
         if(cup)

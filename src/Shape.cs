@@ -226,7 +226,7 @@ public class Shape : ArenaObject
 
 		string sfx = shapeCollisionSFX[sfxLevel, impactSFXVariation];
 
-		AudioManager.Instance.PlayOneShot(sfx, (int)AudioManager.AudioChannel.GamePlay3D, 1f);
+		PlaySoundWithDebounce(sfx);
 	}
 
 	/// <summary>

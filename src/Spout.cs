@@ -52,9 +52,11 @@ public class Spout : BaseBehaviour
         //Invoke on finish
         if (m_onFinish != null)
         {
-            m_onFinish();
-            // Cleared after the call so a callback runs only once.
+            // Cleared before the call so a callback runs only once and a pour it starts keeps its
+            // own onFinish.
+            System.Action onFinish = m_onFinish;
             m_onFinish = null;
+            onFinish();
         }
     }
 
