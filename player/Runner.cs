@@ -110,6 +110,10 @@ namespace Player
                 case "device":
                     Device(parts);
                     break;
+                case "facebook":
+                    // facebook fail QUERY | facebook ok: graph requests starting with QUERY fail, or none.
+                    Facebook.Unity.FB.FailingQuery = parts[1] == "fail" ? parts[2] : null;
+                    break;
                 case "show":
                     Show();
                     break;

@@ -158,12 +158,13 @@ public static class FacebookAuth
         bool flag = result.Error == null && !result.Cancelled;
         if (flag)
         {
-            ProceedToAuthenticate(result, failCallback, sucessCallback, delegate
+            ProceedToAuthenticate(result, failCallback, delegate (LoginType type)
             {
                 // The stored value is the social-network user id, not the token string, despite
                 // the field name.
-                SaveFacebookToken(result.AccessToken.UserId, swapPopupCallback);
-            }, silent);
+                SaveFacebookToken(result.AccessToken.UserId, null);
+                sucessCallback(type);
+            }, swapPopupCallback, silent);
             Dispatcher.SendEvent("facebook_login_success");
         }
         else
@@ -258,8 +259,14 @@ public static class FacebookAuth
     {
         FB.API("/me?fields=token_for_business", HttpMethod.GET, delegate (IGraphResult graphResult)
         {
-            // No error check here: a failed graph call leaves the key absent, and that failure is
-            // not handled on this path.
+            // A failed graph call, or one without the key, logs out and fails, as a backend error does.
+            bool flag = string.IsNullOrEmpty(graphResult.Error) && !graphResult.Cancelled && graphResult.ResultDictionary.Contains("token_for_business");
+            if (!flag)
+            {
+                FB.LogOut();
+                failCallback();
+                return;
+            }
             string businessId = graphResult.ResultDictionary["token_for_business"] as string;
             Authenticate(businessId, delegate (Hashtable error)
             {
@@ -307,8 +314,8 @@ public static class FacebookAuth
             {
                 SwapAccountPopup(responseHandler);
             }
-            // This runs on both branches, so the token is saved even before the player answers the
-            // swap popup.
+            // This runs on both branches. The token is saved by the silent path's success callback,
+            // or once the player accepts the swap in the popup.
             if (swapPopupCallback != null)
             {
                 swapPopupCallback();
@@ -440,8 +447,8 @@ public static class FacebookAuth
     }
 
     /// <summary>
-    /// Button 0 accepts the swap. Any other button logs out, so the current local player stays in
-    /// place.
+    /// Button 0 accepts the swap and saves the token. Any other button logs out, so the current
+    /// local player stays in place.
     /// </summary>
     private static void SwapAccountResponse(int button, ResponseObjectHandler responseHandler)
     {
@@ -449,6 +456,7 @@ public static class FacebookAuth
         if (flag)
         {
             SwapAccount(responseHandler);
+            SaveFacebookToken(AccessToken.CurrentAccessToken.UserId, null);
         }
         else
         {

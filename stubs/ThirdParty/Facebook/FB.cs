@@ -70,6 +70,9 @@ namespace Facebook.Unity
         /// <summary>The Facebook user id a login signs in as; none means the person cancels.</summary>
         public static string TestUser { get; set; }
 
+        /// <summary>Graph requests whose query starts with this answer with an error; none when null.</summary>
+        public static string FailingQuery { get; set; }
+
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn
@@ -115,6 +118,10 @@ namespace Facebook.Unity
             if (!IsLoggedIn)
             {
                 result.Error = "not logged in";
+            }
+            else if (FailingQuery != null && query.StartsWith(FailingQuery))
+            {
+                result.Error = "request failed";
             }
             else if (method == HttpMethod.DELETE)
             {
