@@ -373,6 +373,7 @@ public static class FacebookAuth
                 }
                 else
                 {
+                    FB.LogOut();
                     failCallback();
                 }
             }, null);
@@ -413,7 +414,12 @@ public static class FacebookAuth
     {
         FacebookHelper.GetAppRequests(delegate (IGraphResult result)
         {
-            // Throws if the result has no "data" list, for example after a failed request.
+            // A failed request, or one without a "data" list, leaves nothing to delete.
+            bool flag = string.IsNullOrEmpty(result.Error) && result.ResultDictionary.Contains("data");
+            if (!flag)
+            {
+                return;
+            }
             List<object> list = result.ResultDictionary["data"] as List<object>;
             List<string> list2 = new List<string>();
             List<string> list3 = new List<string>();
@@ -524,6 +530,12 @@ public static class FacebookAuth
             {
                 FB.API("/me?fields=token_for_business", HttpMethod.GET, delegate (IGraphResult graphResult)
                 {
+                    // A failed request writes no stamp, so the refresh is tried again at the next start.
+                    bool flag = string.IsNullOrEmpty(graphResult.Error) && graphResult.ResultDictionary.Contains("token_for_business");
+                    if (!flag)
+                    {
+                        return;
+                    }
                     string fbBusinessId = graphResult.ResultDictionary["token_for_business"] as string;
                     AccessToken currentAccessToken = AccessToken.CurrentAccessToken;
                     string userId = currentAccessToken.UserId;
