@@ -98,7 +98,7 @@ public class DailyChallenges : MonoSingleton<DailyChallenges>, MenuObserver.IDel
         // No saved time counts as the full MAX_TIME.
         float time = SaveDataManager.GetFloat(BucketDailyChallenges.CHALLENGE_TIME, m_today, MAX_TIME);
 
-        return GetRank(time, balls);
+        return GetRank(time, balls, false);
     }
 
     protected override void Update()
@@ -110,9 +110,10 @@ public class DailyChallenges : MonoSingleton<DailyChallenges>, MenuObserver.IDel
 
     /// <summary>
     /// Rank is mostly balls scaled to the player count, with a small time bonus; e.g. 1374 players,
-    /// 80 balls and 60 seconds give 20 times 13.74 plus 6.87, about 281.7, so rank 281.
+    /// 80 balls and 60 seconds give 20 times 13.74 plus 6.87, about 281.7, so rank 281. Only a new
+    /// result counts towards the top ranks; asking today's rank again passes countTopRanks false.
     /// </summary>
-    public int GetRank(float time, int numBalls)
+    public int GetRank(float time, int numBalls, bool countTopRanks = true)
     {
        float totalPlayers     = GetTotalPlayers();       
        float percenageOfRanks = (totalPlayers / 100.0f);
@@ -131,25 +132,25 @@ public class DailyChallenges : MonoSingleton<DailyChallenges>, MenuObserver.IDel
        }
 
        //check % and update
-       if (rank <= 5.0f)
+       if (countTopRanks && rank <= 5.0f)
        {
            int count = SaveDataManager.GetInt(BucketDailyChallenges.TOP_5, 0);
            count++;
            SaveDataManager.SetInt(BucketDailyChallenges.TOP_5, count);
        }
-       if (rank <= 10.0f)
+       if (countTopRanks && rank <= 10.0f)
        {
            int count = SaveDataManager.GetInt(BucketDailyChallenges.TOP_10, 0);
            count++;
            SaveDataManager.SetInt(BucketDailyChallenges.TOP_10, count);
        }
-       if (rank <= 100.0f)
+       if (countTopRanks && rank <= 100.0f)
        {
            int count = SaveDataManager.GetInt(BucketDailyChallenges.TOP_100, 0);
            count++;
            SaveDataManager.SetInt(BucketDailyChallenges.TOP_100, count);
        }
-       if(rank <= 1000.0f)
+       if(countTopRanks && rank <= 1000.0f)
        {
            int count = SaveDataManager.GetInt(BucketDailyChallenges.TOP_1000, 0);
            count++;

@@ -46,7 +46,7 @@ public class DebuggingGUI : MonoBehaviour
 			// last values shown.
 			m_versionNumber.text = ("Version: " + GameSettings.m_GameVersion + "." + GameSettings.m_MajorBuildNumber);
 			m_playerID.text = ("PlayerID: " + PlayerHandler.Instance.GetPlayerID());
-			m_cupInput.text = LevelManager.Instance.GetCurrentCup ().ToString();
+			m_cupInput.text = (LevelManager.Instance.GetCurrentCupIndex () + 1).ToString();
             m_difficultyLevelText.text = "Difficulty level : " + LevelManager.Instance.CurrentDifficultyLevel().ToString();
 			// AR always starts unticked each time the panel opens, so a level load is non-AR
 			// unless ticked again.
@@ -80,7 +80,7 @@ public class DebuggingGUI : MonoBehaviour
         // empty or non-numeric text.
         int levelIndex = int.Parse(m_levelInput.text) - 1;
 
-        int cupIndex = int.Parse(m_levelInput.text) - 1;
+        int cupIndex = int.Parse(m_cupInput.text) - 1;
         // An out-of-range cup falls back to the first cup instead of failing.
         if (cupIndex < 0 || cupIndex >= cups.Length) { cupIndex = 0; }
         LevelManager.Instance.SetCurrentCupIndex(cupIndex);

@@ -20,8 +20,9 @@ public class FPSCounter : MonoBehaviour
 
     private void Update()
     {
-        // Exponential smoothing with factor 0.1; a steady 16.7 ms frame settles near 60 fps.
-        m_deltaTime += (Time.deltaTime - m_deltaTime) * 0.1f;
+        // Exponential smoothing with factor 0.1, starting from the first frame's time; a steady
+        // 16.7 ms frame reads 60 fps.
+        m_deltaTime += (Time.deltaTime - m_deltaTime) * (m_deltaTime == 0f ? 1f : 0.1f);
     }
 
     void OnGUI()

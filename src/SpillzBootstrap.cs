@@ -206,6 +206,8 @@ void AssignEventsToAnalyticsHandler(){
 
            Handler.FlushSession ();
 		} else {
+			// the next session is timed from the resume
+			m_sessionLaunchedTime = Date.GetEpochTimeMills ();
 			if (Facebook.Unity.FB.IsInitialized){
 				Facebook.Unity.FB.ActivateApp ();
 			}

@@ -60,9 +60,9 @@ public class SplashScreen : UI.Screen
         if(m_counter < 100)
         {
             m_counter++;
-            // Exponential smoothing of frame time with weight 0.1; e.g. 0.016 s toward 0.033 s
-            // gives 0.0177 s.
-            m_deltaTime += (Time.deltaTime - m_deltaTime) * 0.1f;
+            // Exponential smoothing of frame time with weight 0.1 from the first frame's time; e.g.
+            // 0.016 s toward 0.033 s gives 0.0177 s.
+            m_deltaTime += (Time.deltaTime - m_deltaTime) * (m_counter == 1 ? 1f : 0.1f);
             float fps = 1.0f / m_deltaTime;
             // Running mean of the smoothed FPS over the frames so far.
             m_avgFPS = (m_avgFPS * m_counter + fps) / (m_counter + 1);

@@ -33,5 +33,27 @@ namespace Game.Tests
             MenuObserver.Instance.FireTrigger(MenuObserver.Triggers.COMPLETED_CHALLENGE, threshold + 1);
             Assert.True(SaveDataManager.GetBool(BucketDailyChallenges.CHALLENGE_POPUP_SHOWN, today, false));
         }
+
+        private class NoInterstitialProvider : Core.Ads.AdsProviderBase
+        {
+            public override bool isInterstitialReady()
+            {
+                return false;
+            }
+        }
+
+        [Fact]
+        public void ACoolingDownPromotionWithNoNetworkInterstitialShowsNoAdAndFinishesAtOnce()
+        {
+            Core.Ads.AdsManager ads = Core.Ads.AdsManager.Instance;
+            typeof(Core.Ads.AdsManager).GetField("m_adsProvider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(ads, ads.gameObject.AddComponent<NoInterstitialProvider>());
+            ads.SetCanShowIntersitialAtLocationDelegate(location => true);
+            ads.SetCrossPromotionInterstialDelegates((close, location) => close(), () => true, null, () => true);
+            int finished = 0;
+
+            Assert.False(ads.TryToShowInterstitial("interstitial_pause_quit", () => finished++));
+            Assert.Equal(1, finished);
+        }
     }
 }

@@ -140,7 +140,8 @@ namespace Game.Tests
             EngineHost.RunFrames(6);
             Assert.Equal(string.Empty, fpsText.text);
             EngineHost.RunFrames(1);
-            Assert.StartsWith("8.7 ms (now:115 min:115 max:120", fpsText.text);
+            // A steady 60 fps reads 60 from the first frame on.
+            Assert.StartsWith("16.7 ms (now:60 min:60 max:60 ", fpsText.text);
 
             Debug.Log("hello");
             debug.Log("Net", "a");
@@ -181,8 +182,16 @@ namespace Game.Tests
             FieldInfo state = typeof(SlowDeviceCheck).GetField("s_deviceType", BindingFlags.Static | BindingFlags.NonPublic);
             HapticTrigger host = new GameObject("Checker").AddComponent<HapticTrigger>();
 
-            // Each launch starts with the state unknown, as a fresh process does.
+            // Each launch starts with the state unknown, as a fresh process does. A steady 60 fps is
+            // slow under a threshold of 70.
             state.SetValue(null, -2);
+            SpillzGameSettingsManager.Instance.GetGameSettings().slowDeviceCheckSettings.slowDeviceFrameThreshold = 70;
+            SlowDeviceCheck.StartCheck(host);
+            EngineHost.RunFrames(101);
+            Assert.Equal((0, 70), (PlayerPrefs.GetInt("device_speed_check"), PlayerPrefs.GetInt("device_speed_framerate")));
+
+            state.SetValue(null, -2);
+            SpillzGameSettingsManager.Instance.GetGameSettings().slowDeviceCheckSettings.slowDeviceFrameThreshold = 28;
             Assert.True(SlowDeviceCheck.IsCheckNeeded());
             SlowDeviceCheck.StartCheck(host);
             Assert.False(SlowDeviceCheck.IsCheckNeeded());
@@ -199,6 +208,22 @@ namespace Game.Tests
             state.SetValue(null, -2);
             Assert.False(SlowDeviceCheck.IsCheckNeeded());
             Assert.True(SlowDeviceCheck.IsSlowDevice());
+        }
+
+        [Fact]
+        public void DebugPanelGoesToTheLevelAndCupTyped()
+        {
+            new PlayerSession(m_folder, tutorialDone: true).Run("frames 30", "tap", "frames 30");
+            DebuggingGUI panel = UnityEngine.Object.Instantiate(Resources.Load<DebuggingGUI>("DebuggingGUI"));
+            int equipped = LevelManager.Instance.GetCurrentCupIndex();
+            panel.ToggleState(true);
+            panel.transform.Find("m_levelInput").GetComponent<InputField>().text = "2";
+            panel.GoToLevel();
+            Assert.Equal((1, equipped), (LevelManager.Instance.GetCurrentLevelIndex(), LevelManager.Instance.GetCurrentCupIndex()));
+
+            panel.transform.Find("m_cupInput").GetComponent<InputField>().text = "3";
+            panel.GoToLevel();
+            Assert.Equal((1, 2), (LevelManager.Instance.GetCurrentLevelIndex(), LevelManager.Instance.GetCurrentCupIndex()));
         }
     }
 }

@@ -41,6 +41,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASessionAfterAResumeIsTimedFromTheResume()
+        {
+            PlayerSession session = new PlayerSession();
+            session.Run("send SpillzBootstrap OnApplicationPause true");
+            long resumed = Date.GetEpochTimeMills();
+            session.Run("send SpillzBootstrap OnApplicationPause false");
+            System.Threading.Thread.Sleep(1100);
+
+            string paused = session.Run("send SpillzBootstrap OnApplicationPause true");
+            long start = long.Parse(System.Text.RegularExpressions.Regex.Match(paused, @"session_length start_time=(\d+)").Groups[1].Value);
+            Assert.True(start >= resumed, paused);
+        }
+
+        [Fact]
         public void SFXOffOrAPausedChannelPlaysNothing()
         {
             EngineHost.Reset(NewFolder());

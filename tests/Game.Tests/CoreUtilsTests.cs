@@ -24,6 +24,9 @@ namespace Game.Tests
             Assert.False(Application.PrecedesVersion("1.1.8", "1.1.8"));
             Assert.False(Application.PrecedesVersion("1.2.0", "1.1.9"));
             Assert.False(Application.PrecedesVersion("1.1.8.9", "1.1.8"));
+            // A part the first version lacks counts as 0.
+            Assert.True(Application.PrecedesVersion("1.1", "1.1.8"));
+            Assert.False(Application.PrecedesVersion("1.1", "1.1.0"));
         }
 
         [Fact]

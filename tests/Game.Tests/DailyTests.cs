@@ -59,6 +59,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AskingTodaysRankAgainCountsNoNewTopRank()
+        {
+            // A full cup ranks in the top 1000 at any hour.
+            DailyChallenges.Instance.SetDailyChallengeBalls(100);
+            DailyChallenges.Instance.GetCurrentRank();
+            DailyChallenges.Instance.GetCurrentRank();
+            Assert.Equal(-1, SaveDataManager.GetInt(SaveKeys.DAILY_CHALLENGE_TOP_1000, -1));
+        }
+
+        [Fact]
         public void OfflineShowsNoConnectionAndReplayingTodayNeedsAWatchedAd()
         {
             string offline = Run(TO_START + "|offline|send m_dailyPlayButton Press");

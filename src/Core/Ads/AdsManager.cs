@@ -249,7 +249,7 @@ namespace Core.Ads
 						 m_adsProvider.LoadInterstitial();
 					}
 
-					if (readyToShowCrossPromotion || readyToShowNormalInterstitial)
+					if ((readyToShowCrossPromotion && !m_isCrossPromotionInterstittialCoolingDown()) || readyToShowNormalInterstitial)
 					{
 						
 

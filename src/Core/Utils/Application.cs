@@ -51,12 +51,12 @@ namespace Core.Utils
 
             string[] splitVersion = version.Split('.');
 
-            // Only versionToCompare's part count is compared. int.Parse throws on non-numeric
-            // parts.
+            // Only versionToCompare's part count is compared; a part that version lacks counts as 0.
+            // int.Parse throws on non-numeric parts.
             for (int i = 0; i < splitSize; ++i)
             {
                 int current = int.Parse(splitVersionCompare[i]);
-                int newVer = int.Parse(splitVersion[i]);
+                int newVer = i < splitVersion.Length ? int.Parse(splitVersion[i]) : 0;
 
                 if (current != newVer)
                 {

@@ -77,11 +77,11 @@ namespace Core.Utils
 
             for (int frame = 1; frame <= count; frame++)
             {
-                // Smooths the frame time, moving 10% toward each new sample. For example, 0.02 s
-                // and then a 0.03 s frame gives 0.021 s.
-                s_deltaTime += (Time.deltaTime - s_deltaTime) * 0.1f;
+                // Smooths the frame time from the first frame's, moving 10% toward each new sample.
+                // For example, 0.02 s and then a 0.03 s frame gives 0.021 s.
+                s_deltaTime += (Time.deltaTime - s_deltaTime) * (frame == 1 ? 1f : 0.1f);
                 float fps = 1.0f / s_deltaTime;
-                s_avgFPS = (s_avgFPS * frame + fps) / (frame + 1f);
+                s_avgFPS = (s_avgFPS * (frame - 1) + fps) / frame;
                 yield return null;
             }
 
