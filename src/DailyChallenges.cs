@@ -119,7 +119,7 @@ public class DailyChallenges : MonoSingleton<DailyChallenges>, MenuObserver.IDel
        float percenageOfRanks = (totalPlayers / 100.0f);
 
        float rankUsingBalls = 100.0f - numBalls;   // full marks would rank number 1 -> no balls would rank 100
-       float rankScaler     = percenageOfRanks * ( 1.0f - ( time / MAX_TIME ));
+       float rankScaler     = percenageOfRanks * ( time / MAX_TIME );
 
        float rank = ( rankUsingBalls * percenageOfRanks ) + rankScaler;
 
@@ -163,6 +163,7 @@ public class DailyChallenges : MonoSingleton<DailyChallenges>, MenuObserver.IDel
 
     public bool HasPlayedTodaysChallenge()
     {
+        m_today = DateTime.Now.ToLongDateString();
         // -1 is the default for "no result today".
         int balls = SaveDataManager.GetInt(BucketDailyChallenges.CHALLENGE_BALLS, m_today, -1);
         return balls != -1;
@@ -190,7 +191,7 @@ public class DailyChallenges : MonoSingleton<DailyChallenges>, MenuObserver.IDel
     public void SetDailyChallengeBalls(int balls)
     {
         // Keeps only the highest ball count for the day.
-        int oldBalls = SaveDataManager.GetInt(BucketDailyChallenges.CHALLENGE_BALLS, m_today, 0);
+        int oldBalls = SaveDataManager.GetInt(BucketDailyChallenges.CHALLENGE_BALLS, m_today, -1);
         if(balls > oldBalls)
         {
             SaveDataManager.SetInt(BucketDailyChallenges.CHALLENGE_BALLS, m_today, balls);
@@ -199,6 +200,7 @@ public class DailyChallenges : MonoSingleton<DailyChallenges>, MenuObserver.IDel
 
     public void Notify(object data)
     {
+        m_today = DateTime.Now.ToLongDateString();
         SpillzServerObjects.SpillzGameSettings settings = SpillzGameSettingsManager.Instance.GetGameSettings();
         // Shown at most once per day and only while daily challenges are enabled.
         if (settings.dailyChallengeSettings.active && !SaveDataManager.GetBool(BucketDailyChallenges.CHALLENGE_POPUP_SHOWN, m_today, false))

@@ -48,7 +48,7 @@ public class FPSCounter : MonoBehaviour
             m_maxFPS = fps;
         }
 
-        m_avgFPS = (m_avgFPS * m_counter + fps) / (m_counter + 1);
+        m_avgFPS = (m_avgFPS * (m_counter - 1) + fps) / m_counter;
         // The label updates once every seven OnGUI calls, which can run several times per frame.
         if (m_updateFrameCounter < DisplayEveryFrames)
         {

@@ -96,7 +96,7 @@ public class IMGUIDebug : Core.Utils.BaseBehaviour
 
 	void ShowBody()
 	{
-		GUIStyle buttonStyle = GUI.skin.button;
+		GUIStyle buttonStyle = new GUIStyle(GUI.skin.button);
 		buttonStyle.alignment = TextAnchor.MiddleLeft;
 
 		// A value of -1 selects no tab, so nothing is drawn below the grid until one is picked.

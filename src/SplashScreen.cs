@@ -65,7 +65,7 @@ public class SplashScreen : UI.Screen
             m_deltaTime += (Time.deltaTime - m_deltaTime) * (m_counter == 1 ? 1f : 0.1f);
             float fps = 1.0f / m_deltaTime;
             // Running mean of the smoothed FPS over the frames so far.
-            m_avgFPS = (m_avgFPS * m_counter + fps) / (m_counter + 1);
+            m_avgFPS = (m_avgFPS * (m_counter - 1) + fps) / m_counter;
         }
         else if(m_avgFPS < 28)
         {

@@ -17,6 +17,15 @@ namespace UnityEngine
     public class GUIStyle
     {
         public TextAnchor alignment;
+
+        public GUIStyle()
+        {
+        }
+
+        public GUIStyle(GUIStyle other)
+        {
+            alignment = other.alignment;
+        }
     }
 
     public class GUISkin
