@@ -18,11 +18,9 @@ public class BucketDailyChallenges : BucketBase
     public const string TOP_100                   = "top_100";
     public const string TOP_1000                  = "top_1000";
     
-    /// <summary>
-    /// BEST_RANK is not registered here with the rest.
-    /// </summary>
     public override void AddKeys(Dictionary<string, BucketBase> keyBucketDict)
     {
+        keyBucketDict.Add(BEST_RANK, this);
         keyBucketDict.Add(CHALLENGE_TIME, this);
         keyBucketDict.Add(CHALLENGE_BALLS, this);
         keyBucketDict.Add(CHALLENGE_POPUP_SHOWN, this);

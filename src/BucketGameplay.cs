@@ -16,11 +16,9 @@ public class BucketGameplay : BucketBase
     public const string NUMBER_OF_LEVELS_SINCE_FREE_PRIZE_SHOWN = "number_of_levels_since_free_prize_shown";
     public const string EXTRA_BALLS_LEVEL_PLAYED = "extra_balls_level_played_";
 
-    /// <summary>
-    /// LEVEL_FAILS is not added with the rest.
-    /// </summary>
     public override void AddKeys(Dictionary<string, BucketBase> keyBucketDict)
     {
+		keyBucketDict.Add(LEVEL_FAILS, this);
 		keyBucketDict.Add(LEVEL_RETRIES, this);
 		keyBucketDict.Add(DIFFICULTY_LEVEL, this);
         keyBucketDict.Add(WINLOSE_COUNT, this);

@@ -28,6 +28,10 @@ namespace Game.Tests
             SaveDataManager.SetInt(BucketGameplay.EXTRA_BALLS_LEVEL_PLAYED, "4", 1);
             SaveDataManager.SetFloat(BucketDailyChallenges.CHALLENGE_TIME, "Monday", 42.5f);
             SaveDataManager.SetInt(BucketDailyChallenges.BEST_RANK, 12);
+            SaveDataManager.SetInt(BucketGameplay.LEVEL_FAILS, "4", 2);
+            // Each key is kept in the file of the bucket that owns it.
+            Assert.Contains("best_rank", File.ReadAllText(Path.Combine(folder, "DAILY_CHALLENGES.json")));
+            Assert.Contains("level_fails_4", File.ReadAllText(Path.Combine(folder, "BUCKET_GAMEPLAY.json")));
 
             EngineHost.Reset(NewFolder());
             Assert.Equal(0, SaveDataManager.GetInt("TIMES_BEATEN", 0));
