@@ -76,6 +76,10 @@ namespace Player
                     EngineHost.PressMouse();
                     EngineHost.RunFrames(1);
                     break;
+                case "back":
+                    EngineHost.PressKey(KeyCode.Escape);
+                    EngineHost.RunFrames(1);
+                    break;
                 case "send":
                     Send(parts[1], parts[2], parts.Length > 3 ? string.Join(" ", parts.Skip(3)) : null);
                     break;

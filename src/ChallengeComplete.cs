@@ -28,7 +28,7 @@ public class ChallengeComplete : SpillzBaseBehaviour
                 Instantiate(m_perfectVFX);
             }
         }
-        if (starsAwarded > 0)
+        else if (starsAwarded > 0)
         {
             m_completedText.text = TextManager.Get("ChallengeComplete.LevelComplete");
         }

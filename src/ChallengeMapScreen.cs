@@ -177,8 +177,8 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
         // This is the chunk height in world units, scaled by the root canvas. Scrolling uses this
         // value, while chunk placement uses m_chunkSizeY in local units.
         m_chunkWorldSizeY = (v[0].y - v[1].y) * c.transform.localScale.y;
-        // Integer division drops any partial last chunk, so 105 levels gives 5 chunks.
-        int chunkAmmount = (m_levelAmmount / LEVELS_PER_CHUNK);
+        // A partial last chunk counts, so 105 levels gives 6 chunks.
+        int chunkAmmount = Mathf.CeilToInt((float)m_levelAmmount / LEVELS_PER_CHUNK);
         // This is the scroll limit at the top of the map: the last chunk's start plus a small
         // extra overscroll. Because it is derived from the chunk count, a map with one chunk gets
         // a limit below zero.
@@ -344,7 +344,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
     
 	private MapChunk GenerateMapChunk(Vector3 position, int chunkIndex)
 	{
-		int chunkAmmount = (m_levelAmmount / LEVELS_PER_CHUNK);
+		int chunkAmmount = Mathf.CeilToInt((float)m_levelAmmount / LEVELS_PER_CHUNK);
 		// Only chunk indices that fall inside the level range build a chunk. Anything outside
 		// returns null, so every caller has to handle a missing top or bottom chunk.
 		if(chunkIndex >= 0 && chunkIndex < chunkAmmount)
@@ -402,7 +402,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
     public void OnFooterPreseed()
     {
         AudioManager.Instance.PlayOneShot(SFX_ENTER_CUSTOMISATION_SCREEN);
-        m_isInCustomiseScreen = false;
+        m_isInCustomiseScreen = true;
         ((CustomiseScreen)ScreenManager.Instance.PushScreen(m_customiseScreen, false)).Config(OnReturnToScreen);
         SendCustomiseAnalyticEvent();
     }
@@ -571,16 +571,15 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
             MoveChunk(delta, m_bottomChunk);
             MoveHand(delta);
             // Exactly one chunk swap happens per Scroll call. A delta larger than a chunk would
-            // need several calls before the chunks catch up.
-            if (m_topChunk != null && m_topChunk.transform.localPosition.y < m_chunkScreenDiff)
+            // need several calls before the chunks catch up. No swap happens once the top chunk is
+            // the map's last.
+            if (m_topChunk != null && (m_bottomLevelChunkIndex + 2) * LEVELS_PER_CHUNK < m_levelAmmount && m_topChunk.transform.localPosition.y < m_chunkScreenDiff)
             {
                 ++m_bottomLevelChunkIndex;
                 DestroyChunk(m_bottomChunk);
                 m_bottomChunk = m_topChunk;
                 Vector3 newPosition = m_bottomChunk.transform.localPosition;
                 newPosition.y += m_chunkSizeY;
-                // This can be null past the last chunk. GetColor on the next line depends on it
-                // being present.
                 m_topChunk = GenerateMapChunk(newPosition, m_bottomLevelChunkIndex + 1);
                 ConfigureTop();
                 m_backGround.color = m_topChunk.GetColor();
@@ -607,11 +606,11 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
         int lowerZone = m_bottomLevelChunkIndex + 1;
         // The visible zone switches when the top chunk crosses a point 800 units above the
         // container bottom.
-        if (m_zone != lowerZone && m_topChunk.transform.localPosition.y > -(m_containerSizeY * 0.5f) + BETWEEN_WORLDS_OFFSET )
+        if (m_zone != lowerZone && (m_topChunk == null || m_topChunk.transform.localPosition.y > -(m_containerSizeY * 0.5f) + BETWEEN_WORLDS_OFFSET))
         {
             internalZone = lowerZone;
         }
-        else if(m_zone != upperZone && m_topChunk.transform.localPosition.y < -(m_containerSizeY * 0.5f) + BETWEEN_WORLDS_OFFSET)
+        else if(m_zone != upperZone && m_topChunk != null && m_topChunk.transform.localPosition.y < -(m_containerSizeY * 0.5f) + BETWEEN_WORLDS_OFFSET)
         {
             internalZone = upperZone;
         }

@@ -478,11 +478,14 @@ public class XPRewardScreen : UI.Screen
 
             m_didEquip = false;
 
-            SendRewardAnalytics(m_itemInfo.clientID, m_didEquip, m_wasEquipLaterShown);
-            // The item is granted even when it is not equipped, so keeping it for later still adds
-            // it to the inventory.
-            MonoSingleton<MutationHistoryManager>.Instance.DoInventoryTransaction(m_item.code, InventoryEvents.GET);
-            MonoSingleton<NotificationRefresher>.Instance.SendLocalNotification(m_item.clientID, INVENTORY);
+            if (m_item != null)
+            {
+                SendRewardAnalytics(m_itemInfo.clientID, m_didEquip, m_wasEquipLaterShown);
+                // The item is granted even when it is not equipped, so keeping it for later still adds
+                // it to the inventory.
+                MonoSingleton<MutationHistoryManager>.Instance.DoInventoryTransaction(m_item.code, InventoryEvents.GET);
+                MonoSingleton<NotificationRefresher>.Instance.SendLocalNotification(m_item.clientID, INVENTORY);
+            }
             m_uiAnimator.PlayAnimation(ANIM_XPREWARDSEQUENCEEXIT, CloseCallback);
         }
     }
@@ -509,7 +512,7 @@ public class XPRewardScreen : UI.Screen
     {
         if (!m_isUnlockAnimPlaying)
         {
-            m_isUnlockAnimPlaying = true; //ends when popup closes
+            m_isUnlockAnimPlaying = true; //ends when popup closes or the equip video is skipped
 
             MonoSingleton<AudioManager>.Instance.PlayOneShot(AUDIO_EQUIP_PRESSED, (int)AudioManager.AudioIndex.SFX, 1f);
 
@@ -548,13 +551,14 @@ public class XPRewardScreen : UI.Screen
 
     /// <summary>
     /// Failed and unknown results still equip, so an ad error does not cost the reward. Skipped
-    /// does nothing, and m_isUnlockAnimPlaying stays true, so the screen accepts no further input.
+    /// equips nothing and gives the buttons back, so the player can equip again or keep it for later.
     /// </summary>
     private void OnVideoToEquipAdFinished(AdsManager.VideoResult result)
     {
         switch (result)
         {
             case AdsManager.VideoResult.Skipped:
+                m_isUnlockAnimPlaying = false;
                 break;
             case AdsManager.VideoResult.Failed:
             default:

@@ -140,6 +140,14 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APerfectLevelsResultSaysPerfect()
+        {
+            ChallengeComplete panel = UnityEngine.Object.Instantiate(Resources.Load<ChallengeComplete>("ChallengeComplete"));
+            panel.Initialise(3, false, true);
+            Assert.Equal("Perfect!", panel.transform.Find("m_completedText").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        [Fact]
         public void LevelUpOpensTheRewardScreenAndHoldsTheBarUntilItCloses()
         {
             UI.Screen start = SpillzScreenManager.ReplaceScreen(ScreenID.START_SCREEN);

@@ -56,7 +56,8 @@ namespace Game.Tests
             Assert.False(Active("m_rerollButton"));
             Assert.True(Active("m_laterButton"));
             Assert.True(Active("m_equipButtonVideoIcon"));
-            Assert.DoesNotContain("Equipped", m_session.Run("send XPRewardScreen OnEquipPressed"));
+            // A skipped video equips nothing and leaves the buttons working: equip asks again.
+            Assert.DoesNotContain("Equipped", m_session.Run("send XPRewardScreen OnEquipPressed", "ad skipped", "seconds 2.5", "send XPRewardScreen OnEquipPressed"));
             string equip = m_session.Run("ad watched", "seconds 1.5");
             Assert.Contains("prize_awarded xp_level=5 product_id=balls_neon equip=1 later_shown=1", equip);
             Assert.Contains("pop XPRewardScreen", equip);
@@ -97,7 +98,8 @@ namespace Game.Tests
         {
             BootOnMap(0);
             WinLevel1("cup_regular(Clone)", "Ball(Clone)");
-            m_session.Run("send GameplayScreen OnGameOverQuitPressed", "seconds 2", "send ChallengeMapScreen OnFooterPreseed",
+            // The phone's back button leaves the map alone while the customise screen is over it.
+            m_session.Run("send GameplayScreen OnGameOverQuitPressed", "seconds 2", "send ChallengeMapScreen OnFooterPreseed", "back",
                 "send CustomiseScreen OnItemPressed cup_star", "send CustomiseScreen OnBackPressed", "frames 2");
 
             Assert.Equal("cup_star", LevelManager.Instance.GetCurrentCup().Identifier);
@@ -112,6 +114,16 @@ namespace Game.Tests
 
             m_session.Run("send Level1 Press", "tap", "seconds 1");
             Assert.NotNull(EngineHost.Find("cup_star(Clone)"));
+        }
+
+        [Fact]
+        public void WithNothingLeftToUnlockTheRewardScreenStillCloses()
+        {
+            BootOnMap(0);
+            bool closed = false;
+            ((XPRewardScreen)UI.ScreenManager.Instance.PushScreen("Prefabs/Screens/XPRewardScreen", false)).Config(() => closed = true);
+            m_session.Run("seconds 1.5", "send XPRewardScreen OnUnlockItemPressed", "seconds 1.5", "send XPRewardScreen OnClosePressed", "seconds 1.5");
+            Assert.True(closed);
         }
 
         [Fact]
