@@ -63,4 +63,13 @@ public class ShapeMask : Core.Utils.BaseBehaviour
         m_image.material.SetFloat("_Repeat", m_repeat);
         m_image.material.SetFloat("_OffsetY", m_offsetY);
     }
+
+    /// <summary>
+    /// The material made in Awake belongs to this instance alone, so it goes with it.
+    /// </summary>
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        Destroy(m_image.material);
+    }
 }

@@ -83,10 +83,8 @@ public class StartScreen : XPBarScreen
         activity.Call("GameADprestrain");
         // The AR button is shown only on devices that support AR.
         m_arButton.gameObject.SetActive(MonoSingleton<SpillzAR>.Instance.IsArSupportedForDevice());
-        // Subscribed here and removed in OnDestroy, while the back handler is removed in
-        // OnDisable, so it stops after the first disable.
+        // Subscribed here and removed in OnDestroy; the back handler follows OnEnable and OnDisable.
         DeviceCamera.CameraAuthorised += HandleCameraAuthorised;
-        GeneralEvents.SystemBackPressed += OnSystemBackButtonPressed;
     }
 
     protected override void Start()
@@ -145,8 +143,10 @@ public class StartScreen : XPBarScreen
             m_challengeText.text = TextManager.Get("StartScreen.PlayEndless");
         }
 
-        // Subscribed on each enable and removed on disable, so it is never added twice.
+        // Subscribed on each enable and removed on disable, so they are never added twice.
         AdEvents.AdsAvailability += CheckNoAds;
+        GeneralEvents.FacebookAccountSwapped += HandleFacebookAccountSwapped;
+        GeneralEvents.SystemBackPressed += OnSystemBackButtonPressed;
         // Re-enables taps, since each mode button locks them until the screen returns.
         m_allowTap = true;
     }

@@ -520,10 +520,6 @@ public class XPRewardScreen : UI.Screen
             // Compares the enum against 0, so any value other than NotReachable counts as online.
             bool hasInternet = Application.internetReachability > 0;
 
-            // Called with m_didEquip still false; EquipItem sends the event again with true, so an
-            // equip sends two prize_awarded events.
-            SendRewardAnalytics(m_itemInfo.clientID, m_didEquip, m_wasEquipLaterShown);
-
             // The video is asked for only if "later" was offered, so players shown no alternative
             // are never made to watch one.
             if (m_watchVideoToEquip && m_wasEquipLaterShown && !hasPurchasedNoAds && hasInternet) 
@@ -612,10 +608,9 @@ public class XPRewardScreen : UI.Screen
         // The argument is not used by ConfigPopUp; the video icon still depends on
         // m_shouldEquipBeFree.
         ConfigPopUp(true);
-        // Input is unlocked here, while the reveal plays without an end callback, so buttons
-        // respond during the replayed animation.
-        m_isUnlockAnimPlaying = false;
-        m_uiAnimator.PlayAnimation(ANIM_XPREWARDSEQUENCEREVEAL);
+        // Input stays locked while the reveal replays; IntroAnimFinished unlocks it at the end.
+        m_isUnlockAnimPlaying = true;
+        m_uiAnimator.PlayAnimation(ANIM_XPREWARDSEQUENCEREVEAL, IntroAnimFinished);
         m_rerollButton.SetActive(false);
         Debug.LogError(1);
     }
