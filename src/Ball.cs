@@ -50,11 +50,17 @@ public class Ball : SpillzBaseBehaviour
         // Each ball takes its own copies of its physics materials, so InTheCup and OutOfTheCup
         // change this ball alone and not every ball sharing the asset.
         if (m_rigidBody2D != null && m_rigidBody2D.sharedMaterial != null)
+        {
             m_rigidBody2D.sharedMaterial = Instantiate(m_rigidBody2D.sharedMaterial);
+        }
         if (m_coll != null && m_coll.sharedMaterial != null)
+        {
             m_coll.sharedMaterial = Instantiate(m_coll.sharedMaterial);
+        }
         if (m_pollyColl != null && m_pollyColl.sharedMaterial != null)
+        {
             m_pollyColl.sharedMaterial = Instantiate(m_pollyColl.sharedMaterial);
+        }
 
         // A ball with no UI image is treated as the AR variant, which keeps a bounciness modifier
         // of 1.
@@ -73,6 +79,19 @@ public class Ball : SpillzBaseBehaviour
     protected override void OnDestroy()
     {
         EvrarioEvents.GameSettingsUpdated -= HandleRecievedGameSettings;
+        // The material copies made in Awake go with the ball.
+        if (m_rigidBody2D != null)
+        {
+            Destroy(m_rigidBody2D.sharedMaterial);
+        }
+        if (m_coll != null)
+        {
+            Destroy(m_coll.sharedMaterial);
+        }
+        if (m_pollyColl != null)
+        {
+            Destroy(m_pollyColl.sharedMaterial);
+        }
     }
 
     private void HandleRecievedGameSettings()
