@@ -16,7 +16,7 @@ public class Accelerometer : MonoSingleton<Accelerometer>
     private Vector2 m_dir = new Vector2();
 
     private SpillzGameSettings m_settings;
-    private float inputTiltAngle;
+    private float m_inputTiltAngle;
 
     [Range(-1000.0f, 1000.0f)]
     public float m_force = 2f;
@@ -94,9 +94,9 @@ public class Accelerometer : MonoSingleton<Accelerometer>
         (LevelManager.Instance.GetGameMode () == LevelManager.GameMode.MENU && (m_settings.m_accelSettings.challengeEnabled || m_settings.m_accelSettings.endlessEnabled)))
         {
             // clamp the device tilt to the allowed range
-            inputTiltAngle = Mathf.Clamp(Input.acceleration.x, -m_maxTiltDeviceAngle, m_maxTiltDeviceAngle);
+            m_inputTiltAngle = Mathf.Clamp(Input.acceleration.x, -m_maxTiltDeviceAngle, m_maxTiltDeviceAngle);
             // With a tilt of 0.5 and a force of 2, horizontal gravity becomes 1.
-            m_dir.x = inputTiltAngle * m_force;
+            m_dir.x = m_inputTiltAngle * m_force;
 
             //set gravity
             Vector2 gravDir = Physics2D.gravity;

@@ -78,9 +78,7 @@ public class Arena : BaseBehaviour
         RemoveCurrentCup();
         
         // load another cup.
-        var cupPrefab = m_helperCup;
-            
-        var cup = Instantiate(cupPrefab, level.GetCupContainer(), false);
+        var cup = Instantiate(m_helperCup, level.GetCupContainer(), false);
         m_cup = cup.GetComponent<Cup>();
             
         if (m_level != null)

@@ -88,8 +88,7 @@ public class ArenaObject : BaseBehaviour
                             var shapeType = shape.GetShapeType();
                             if (m_shapeType == shapeType)
                             {
-                                var arenaObject = current.GetComponent<ArenaObject>();
-                                return arenaObject;
+                                return current.GetComponent<ArenaObject>();
                             }
                         }
                         else
@@ -99,8 +98,7 @@ public class ArenaObject : BaseBehaviour
 
                             if (m_shapeType == shapeType)
                             {
-                                var arenaObject = current.GetComponent<ArenaObject>();
-                                return arenaObject;
+                                return current.GetComponent<ArenaObject>();
                             }
                         }
                     }
@@ -108,8 +106,7 @@ public class ArenaObject : BaseBehaviour
             }
             else
             {
-                var arenaObject = gameObject.GetComponent<ArenaObject>();
-                return arenaObject;
+                return gameObject.GetComponent<ArenaObject>();
             }
 
             return null;

@@ -172,7 +172,7 @@ public class Ball : SpillzBaseBehaviour
 
         // 3D impacts are scaled down, so the 3D sound threshold is a relative speed of about 3.33
         // (2 / 0.6).
-        CollisionSFX( mag * 0.6f); //sounds more natural, modify settings later if needed
+        CollisionSFX( mag * Shape.IMPACT_SPEED_MODIFIER_FOR_AR); //sounds more natural, modify settings later if needed
     }
 
     private void CollisionSFX( float mag )

@@ -143,17 +143,14 @@ public class BallSpawner : BaseBehaviour
         }
         else
         {
-            var returnBall = GetThemedBall();
-            return returnBall;
+            return GetThemedBall();
 
         }
     }
 
     private GameObject GetThemedBall()
     {
-        SpillzInventoryItemBall ball = null;
-
-        ball = (SpillzInventoryItemBall) MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory(BALL_THEME_CATEGORY);
+        SpillzInventoryItemBall ball = (SpillzInventoryItemBall) MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory(BALL_THEME_CATEGORY);
 
         if (ball != null)
         {

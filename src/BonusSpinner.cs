@@ -213,10 +213,10 @@ public class BonusSpinner : MonoBehaviour
         m_animator.enabled = true;
         m_animator.PlayInFixedTime(ANIM_POWER_UP_SELECTED, -1, 0f);
 
-        string s = m_powerupDescriptions[m_chosenPowerup];
+        string descriptionKey = m_powerupDescriptions[m_chosenPowerup];
         int quantity = m_powerupQuantities[m_chosenPowerup];
         // The localised description is a format string, and {0} receives the quantity.
-        string descriptionString = string.Format(TextManager.Get(s), quantity);
+        string descriptionString = string.Format(TextManager.Get(descriptionKey), quantity);
         m_powerupText.text = descriptionString;
 
         yield return WaitForRealSeconds(HOLD_ON_CHOSEN_ITEM_DURATION);

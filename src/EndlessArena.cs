@@ -306,7 +306,7 @@ public class EndlessArena : Arena
     private void ConfigureFTUEHands()
     {
         // Instantiate and cache prefab references
-        GameObject ftueHand = Instantiate(m_prefabFtueHand) as GameObject;
+        GameObject ftueHand = Instantiate(m_prefabFtueHand);
 
         // Set the parent + local position to 0
         ftueHand.transform.SetParent(transform, false);
@@ -379,7 +379,7 @@ public class EndlessArena : Arena
         {
             m_ftueHand.gameObject.SetActive(false);
 
-            AudioManager.Instance.PlayOneShot(SPOUT_BALLS_SFX, 2, 1.0f);
+            AudioManager.Instance.PlayOneShot(SPOUT_BALLS_SFX, (int)AudioManager.Channel.VFX, 1.0f);
 
             // Both spouts' buttons are turned off, because only one spout is used per refill.
             m_leftSpout.TurnOffButtons();
@@ -413,7 +413,7 @@ public class EndlessArena : Arena
             // tallies stay separate.
             if (GameSettingsUtils.ShouldGiveFreeSpout())
             {
-                AudioManager.Instance.PlayOneShot(SPOUT_BALLS_SFX, 2, 1.0f);
+                AudioManager.Instance.PlayOneShot(SPOUT_BALLS_SFX, (int)AudioManager.Channel.VFX, 1.0f);
 
                 spout.SpoutBalls(m_ballsToSpawnVideo, cup.GetComponentInChildren<BallSpawner>(), OnVideoBallsSpawned);
 
@@ -430,7 +430,7 @@ public class EndlessArena : Arena
                     {
                         if (spout.IsSpawningBalls() == false)
                         {
-                            AudioManager.Instance.PlayOneShot(SPOUT_BALLS_SFX, 2, 1.0f);
+                            AudioManager.Instance.PlayOneShot(SPOUT_BALLS_SFX, (int)AudioManager.Channel.VFX, 1.0f);
 
                             spout.SpoutBalls(m_ballsToSpawnVideo, cup.GetComponentInChildren<BallSpawner>(), OnVideoBallsSpawned);
 
@@ -673,14 +673,14 @@ public class EndlessArena : Arena
             }
         }
 
-        EndlessBlock[] possibkeBlocks = m_blocks;
+        EndlessBlock[] possibleBlocks = m_blocks;
 
         // If no block has the rolled difficulty, a block is picked from all blocks.
         if (m_sortedBlocks.ContainsKey(diff))
         {
-            possibkeBlocks = m_sortedBlocks[diff].ToArray();
+            possibleBlocks = m_sortedBlocks[diff].ToArray();
         }
-        var block = (EndlessBlock)Instantiate(possibkeBlocks[UnityEngine.Random.Range(0, possibkeBlocks.Length)], m_levelContainer, false);
+        var block = Instantiate(possibleBlocks[UnityEngine.Random.Range(0, possibleBlocks.Length)], m_levelContainer, false);
 
         block.SetEndlessArena(this);
 
@@ -710,7 +710,7 @@ public class EndlessArena : Arena
 
         // The wave starts 2 metres above zero, so shapes just above the start height are also
         // reached.
-        float distMoved = -2;
+        float distMoved = -DESCENT_KILL_SHAPES_OFFSET;
 
         numMetres = numMetres + DESCENT_KILL_SHAPES_OFFSET;
 

@@ -72,7 +72,7 @@ public class EndlessBlock : BaseBehaviour
         }
 
         // get the height of the block
-        RectTransform rectTransform = (RectTransform)base.transform;
+        RectTransform rectTransform = (RectTransform)transform;
         // The height comes from the RectTransform's sizeDelta, so the block's layout rect must
         // match its content for stacking to line up.
         m_height = rectTransform.sizeDelta.y;

@@ -80,7 +80,7 @@ public class EndlessCentralSpout : CentralSpout
         transform.position = m_globalPosition = cupTransform.position + Vector3.up * ENDLESS_SPOUT_OFFSET;
 
         // Play audio shot for the appear animation.
-        AudioManager.Instance.PlayOneShot(AUDIO_PIPE_APPEARS, 2, 1.0f);
+        AudioManager.Instance.PlayOneShot(AUDIO_PIPE_APPEARS, (int)AudioManager.Channel.VFX, 1.0f);
 
         // Show the spout and play animations.
         m_spoutContainer.SetActive(true);
@@ -94,7 +94,7 @@ public class EndlessCentralSpout : CentralSpout
     private void OnFinishedSpawningBalls()
     {
         // Play pipe disappearing sound cue.
-        AudioManager.Instance.PlayOneShot(AUDIO_PIPE_DISAPPEARS, 2, 1.0f);
+        AudioManager.Instance.PlayOneShot(AUDIO_PIPE_DISAPPEARS, (int)AudioManager.Channel.VFX, 1.0f);
 
         // Play the disappearing animation and mark that the display is finished.
         Die();

@@ -119,8 +119,8 @@ public class EndlessOverWidget : BaseBehaviour
 				}
 
 				// Will the player level up with and without the doubled XP? Used to decide whether the button is shown
-				bool _willLevelUpWithoutDouble = Core.Utils.MonoSingleton<Core.XP.XPManager>.Instance.WillLevelUp(m_xpToGive);
-				bool _willLevelUpWithDouble = Core.Utils.MonoSingleton<Core.XP.XPManager>.Instance.WillLevelUp(doubleValue);
+				bool willLevelUpWithoutDouble = Core.Utils.MonoSingleton<Core.XP.XPManager>.Instance.WillLevelUp(m_xpToGive);
+				bool willLevelUpWithDouble = Core.Utils.MonoSingleton<Core.XP.XPManager>.Instance.WillLevelUp(doubleValue);
 
 				Core.Utils.MonoSingleton<Core.XP.XPManager>.Instance.GiveXP(m_xpToGive);
 
@@ -133,7 +133,7 @@ public class EndlessOverWidget : BaseBehaviour
 				else
 				{
 					// If the base XP already levels the player up, doubling is not offered.
-					if (_willLevelUpWithoutDouble)
+					if (willLevelUpWithoutDouble)
 					{
 						m_doubleXPButton.SetActive(false);
 						Core.Events.XPSystemEvents.SendDoubleXPLevelUp(false);
@@ -144,7 +144,7 @@ public class EndlessOverWidget : BaseBehaviour
 						m_doubleXPButton.SetActive(show);
                         SendDoubleXPAnalytics();
 
-                        if (_willLevelUpWithDouble)
+                        if (willLevelUpWithDouble)
 						{
 							if (show)
 							{

@@ -46,7 +46,7 @@ public class ExplosionVFX : BaseBehaviour
         // Uses the raw lifeTime, not the clamped value.
         Invoke(Die, lifeTime);
 
-        AudioManager.Instance.PlayOneShot (BOMB_SFX, 2, 1f);
+        AudioManager.Instance.PlayOneShot (BOMB_SFX, (int)AudioManager.Channel.VFX, 1f);
     }
 
     protected override void Update()

@@ -204,7 +204,7 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
     private int m_newBallsDistance = 10;
     private int m_warningIndex = WARNING_START;
     private SpillzServerObjects.SpillzGameSettings m_settings;
-    private bool isPlatformPlaced;
+    private bool m_isPlatformPlaced;
     private bool m_quit;
     private bool m_startedCountingDown;
     private bool m_pauseTime = true;
@@ -360,7 +360,7 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
             m_isDailyChallenge = true;
 
         m_arDetectingSurface.SetActive(isAR);
-        isPlatformPlaced = false;
+        m_isPlatformPlaced = false;
 
         m_stopCounting = false;
         m_isEndless = isEndless;
@@ -702,8 +702,7 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
             {
                 // Each marker is instantiated as a child of this screen. The first score in the
                 // list is flagged specially through Configure.
-                MilestoneWidget milestone = new MilestoneWidget();
-                milestone = Instantiate(m_milestonePrefab, transform, false);
+                MilestoneWidget milestone = Instantiate(m_milestonePrefab, transform, false);
                 milestone.Configure(scores[i], i == 0);
                 m_milestones.Add(milestone);
             }
@@ -1063,7 +1062,7 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
         // Surface events after the run has ended are ignored.
         if (m_isAR && !m_stopCounting)
         {
-            isPlatformPlaced = false;
+            m_isPlatformPlaced = false;
             if (MonoSingleton<LevelManager>.Instance.GetChallengeLevelGameType() == LevelManager.ChallengeLevelGameType.TIMED)
             {
                 // Losing the surface freezes a timed AR countdown until a surface is found again.
@@ -1078,7 +1077,7 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
     {
         if (m_isAR && !m_stopCounting)
         {
-            isPlatformPlaced = true;
+            m_isPlatformPlaced = true;
             if (MonoSingleton<LevelManager>.Instance.GetChallengeLevelGameType() == LevelManager.ChallengeLevelGameType.TIMED)
             {
                 m_shouldDecreaseTimer = true;
@@ -1092,7 +1091,7 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
     {
         if (m_isAR && !m_stopCounting)
         {
-            isPlatformPlaced = true;
+            m_isPlatformPlaced = true;
             m_starRequirement.gameObject.SetActive(true);
             if (MonoSingleton<LevelManager>.Instance.GetChallengeLevelGameType() == LevelManager.ChallengeLevelGameType.TIMED)
             {
@@ -1105,12 +1104,7 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
 
     private void UpdateEndless()
     {
-        EndlessArena arena = null;
-
-        if (arena == null)
-        {
-            arena = (EndlessArena) m_arena;
-        }
+        EndlessArena arena = (EndlessArena) m_arena;
 
         // Repositioned every frame so the markers scroll with the endless arena.
         if (m_milestones != null)
@@ -1320,13 +1314,13 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
         // Compares the displayed distance, which becomes the new best, with the best.
         if (m_distance > m_bestDistance)
         {
-            int times_beaten = SaveDataManager.GetInt(KEY_TIMES_BEATEN, 0);
-            times_beaten++;
-            SaveDataManager.SetInt(KEY_TIMES_BEATEN, times_beaten);
+            int timesBeaten = SaveDataManager.GetInt(KEY_TIMES_BEATEN, 0);
+            timesBeaten++;
+            SaveDataManager.SetInt(KEY_TIMES_BEATEN, timesBeaten);
 
             // TIMES_BEATEN is a lifetime counter that is passed to the menu trigger, so its value
             // must only ever grow.
-            MonoSingleton<MenuObserver>.Instance.FireTrigger(MenuObserver.Triggers.TIMES_HIGHSCORE_BEATEN, times_beaten);
+            MonoSingleton<MenuObserver>.Instance.FireTrigger(MenuObserver.Triggers.TIMES_HIGHSCORE_BEATEN, timesBeaten);
             // The new best takes the displayed distance, not the raw arena distance, to match what
             // the player saw.
             m_bestDistance = m_distance;
@@ -1409,7 +1403,7 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
 
         if (m_isAR)
         {
-            m_arDetectingSurface.SetActive(!isPlatformPlaced);
+            m_arDetectingSurface.SetActive(!m_isPlatformPlaced);
         }
     }
 
@@ -1971,7 +1965,7 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
             
             // Featured promotion takes priority. Ambient is tried only when featured cannot be
             // shown, and neither is created twice.
-            if (m_crossPromotionFeaturedModel != null && canShowFeatured != false)
+            if (m_crossPromotionFeaturedModel != null && canShowFeatured)
             {
                 
                 GameObject featuredContainer = endless ? m_crossPromotionFeaturedContainerEndless : m_crossPromotionFeaturedContainer;
@@ -2168,8 +2162,8 @@ public class GameplayScreen : UI.XPBarScreen, LeaderboardServer.IDelegate
         eventParams[5] = new Param { name = "extra_balls_taken", value = ballsTaken };
         eventParams[6] = new Param { name = "difficulty_level", value = MonoSingleton<LevelManager>.Instance.CurrentDifficultyLevel() };
 
-        string backgroundTypem_numBalls = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory(CATEGORY_BACKGROUND).clientID;
-        eventParams[7] = new Param { name = "background_type", value = backgroundTypem_numBalls };
+        string backgroundType = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory(CATEGORY_BACKGROUND).clientID;
+        eventParams[7] = new Param { name = "background_type", value = backgroundType };
 
         string ballType = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory(CATEGORY_BALLS).clientID;
         eventParams[8] = new Param { name = "ball_type", value = ballType };

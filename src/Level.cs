@@ -38,7 +38,7 @@ public class Level : SpillzBaseBehaviour
 	protected SpillzGameSettings m_gameSettings;
 	protected SpillzLevel m_settings;
 	protected SpillzLevel.BossSettings m_bossSettings;
-	private float bossTargetArea;
+	private float m_bossTargetArea;
 	protected List<Shape> m_shapeList;
 
 	protected override void AddEventHandlers()
@@ -262,9 +262,9 @@ public class Level : SpillzBaseBehaviour
 	{
 		if (m_ftueHand == null)
 		{
-			GameObject Ftue = Instantiate(m_prefabFtueHand);
-			Ftue.transform.SetParent(transform, false);
-			m_ftueHand = Ftue.GetComponent<FtueHand>();
+			GameObject ftueObject = Instantiate(m_prefabFtueHand);
+			ftueObject.transform.SetParent(transform, false);
+			m_ftueHand = ftueObject.GetComponent<FtueHand>();
 		}
 	}
 

@@ -170,8 +170,7 @@ public class PopUpExtraBalls : SpillzBaseBehaviour {
         this.gameObject.SetActive(true);
 
         SpillzGameSettings gameSettings = SpillzGameSettingsManager.Instance.GetGameSettings();
-        string text = string.Format(TextManager.Get("Powerup.StartWithMoreBalls"), gameSettings.numBallsInChallengeSpout);
-        m_extraBallsButtonText.text = text;
+        m_extraBallsButtonText.text = string.Format(TextManager.Get("Powerup.StartWithMoreBalls"), gameSettings.numBallsInChallengeSpout);
         m_extraBallsTitle.text = TextManager.Get("ExtraBallsPopUp.ExtraBalls");
     }
 

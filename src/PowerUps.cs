@@ -43,7 +43,7 @@ public class PowerUps : MonoSingleton<PowerUps>
         m_powerUpTimer.InitTimer();
         m_powerUpTimer.ShowCupLidIcon();
         m_powerupDuration = duration;
-        Cup cup = m_arena.cup.gameObject.GetComponent<Cup>();
+        Cup cup = m_arena.cup;
 
         cup.ActivateLid();
 
@@ -61,7 +61,7 @@ public class PowerUps : MonoSingleton<PowerUps>
         m_powerUpTimer.gameObject.SetActive(true);
         m_powerUpTimer.StartTimer(m_powerupDuration, CupLidTimerExpired);
 
-        Cup cup = m_arena.cup.gameObject.GetComponent<Cup>();
+        Cup cup = m_arena.cup;
         cup.StartLidTimer(m_powerupDuration);
 
         // Flashing starts 2 s before expiry, e.g. a 10 s power-up flashes at 8 s. With a duration
@@ -88,7 +88,7 @@ public class PowerUps : MonoSingleton<PowerUps>
         m_powerUpTimer.InitTimer();
         m_powerUpTimer.ShowLowGravityIcon();
         m_powerupDuration = duration;
-        Cup cup = m_arena.cup.gameObject.GetComponent<Cup>();
+        Cup cup = m_arena.cup;
 
         cup.ActivateLowGravity();
 
