@@ -118,7 +118,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
     private int m_zone;
     private bool m_isInCustomiseScreen;
     private float m_mapFooterOffset;
-    private GameObject ratingPopUp;
+    private GameObject m_ratingPopUp;
     protected override void Awake()
     {
         base.Awake();
@@ -171,12 +171,12 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
         {
             m_levelAmmount = m_levels.Length;
         }
-        Vector3[] v = new Vector3[4];
-        m_mapChunkModels[0].transform.GetComponent<RectTransform>().GetWorldCorners(v);
-        Canvas c = SpillzBootstrap.Instance.GetRootCanvas();
+        Vector3[] corners = new Vector3[4];
+        m_mapChunkModels[0].transform.GetComponent<RectTransform>().GetWorldCorners(corners);
+        Canvas rootCanvas = SpillzBootstrap.Instance.GetRootCanvas();
         // This is the chunk height in world units, scaled by the root canvas. Scrolling uses this
         // value, while chunk placement uses m_chunkSizeY in local units.
-        m_chunkWorldSizeY = (v[0].y - v[1].y) * c.transform.localScale.y;
+        m_chunkWorldSizeY = (corners[0].y - corners[1].y) * rootCanvas.transform.localScale.y;
         // A partial last chunk counts, so 105 levels gives 6 chunks.
         int chunkAmmount = Mathf.CeilToInt((float)m_levelAmmount / LEVELS_PER_CHUNK);
         // This is the scroll limit at the top of the map: the last chunk's start plus a small
@@ -212,7 +212,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
     {
         EvrarioObjects.GameSettings.XPSystemSettings xp = GameSettingsManager.Instance.GetGameSettings().xpSystemSettings;
         // The literal 20 matches LEVELS_PER_CHUNK and gives the level's position within its chunk.
-        int remainingLevelsInChunk = initialLevel % 20;
+        int remainingLevelsInChunk = initialLevel % LEVELS_PER_CHUNK;
         // When the level is the first one of a chunk past chunk 0, the map is positioned at the
         // boundary between worlds.
         if (initialChunk > 0 && remainingLevelsInChunk == 0)
@@ -255,9 +255,9 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
         m_uiStarsTotal.text = "/ " + (LEVELS_PER_CHUNK * STARS_PER_LEVEL).ToString();
         UpdateUI();
         CheckNoAds(!ProductManager.Instance.HasPurchasedNoAds());
-        SpillzGameSettings s = SpillzGameSettingsManager.Instance.GetGameSettings();
-        EvrarioObjects.GameSettings.XPSystemSettings xp = s.xpSystemSettings;
-        m_dailyChallengeButtons.SetActive(s.dailyChallengeSettings.active);
+        SpillzGameSettings gameSettings = SpillzGameSettingsManager.Instance.GetGameSettings();
+        EvrarioObjects.GameSettings.XPSystemSettings xp = gameSettings.xpSystemSettings;
+        m_dailyChallengeButtons.SetActive(gameSettings.dailyChallengeSettings.active);
         if (!xp.xpSystemOn)
         {
             m_customiseButton.SetActive(false);
@@ -281,7 +281,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
         bool isPopUpActive = PopupBase.IsTherePopupActive();
         bool isFreePrizeRewardedAdAvailable = AdsManager.Instance.CanShowUserRequestedAd(FREE_PRIZE_REWARD_AD);
         // The free prize is held back while a rating popup exists.
-        bool ratingPopUpIsShowing = ratingPopUp != null;
+        bool ratingPopUpIsShowing = m_ratingPopUp != null;
         if (!hasUnlockedAllItems && levelsPlayedIsValid && hasInternetConnection && !isPopUpActive && isFreePrizeRewardedAdAvailable && !ratingPopUpIsShowing)
         {
             m_freePrizePopUp.SetActive(true);
@@ -301,8 +301,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
 
 	private void GenerateInitialChunks(int initialLevel)
 	{
-        int initialChunk;
-        initialChunk = initialLevel / LEVELS_PER_CHUNK;
+        int initialChunk = initialLevel / LEVELS_PER_CHUNK;
         CalculateInitialOffset(initialLevel, initialChunk);
         m_bottomLevelChunkIndex = initialChunk;
         float maxScroll = -(m_containerSizeY * 0.5f);
@@ -353,10 +352,10 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
             // Maps a level chunk index onto a prefab model: each run of m_chunksPerArea chunks
             // shares one model, and models repeat once they run out. With m_chunksPerArea = 2,
             // chunks 0 and 1 use model 0 and chunk 2 uses model 1, because CeilToInt(3/2 - 1) = 1.
-            chunkIndex = Mathf.CeilToInt(((float)(chunkIndex+1) / (float)m_chunksPerArea)-1) % m_mapChunkModels.Length;
-            MapChunk g = Instantiate(m_mapChunkModels[chunkIndex], m_mapContainer);
-            g.transform.localPosition = position;
-            return g;
+            chunkIndex = Mathf.CeilToInt(((float)(chunkIndex+1) / m_chunksPerArea)-1) % m_mapChunkModels.Length;
+            MapChunk chunk = Instantiate(m_mapChunkModels[chunkIndex], m_mapContainer);
+            chunk.transform.localPosition = position;
+            return chunk;
 		}
 		else
 		{
@@ -394,8 +393,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
         GameplayScreen screen = (GameplayScreen)SpillzScreenManager.ReplaceScreen(ScreenID.GAMEPLAY_SCREEN, false);
         int cupIndex = m_cupSelectionWidget.GetActiveCupIndex();
         LevelManager.Instance.SetGameMode(LevelManager.GameMode.CHALLENGE);
-        Arena arena;
-        arena = LevelManager.Instance.LoadChallengeLevel(level, cupIndex, m_isAr);
+        Arena arena = LevelManager.Instance.LoadChallengeLevel(level, cupIndex, m_isAr);
         screen.Configure(arena, false, false,false,false);
         screen.TryShowExtraBalls();
     }
@@ -488,7 +486,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
             // The speed from the previous drag event is applied before it is replaced with this
             // event's delta. As a result, each drag moves the map one event behind the finger.
             Scroll(m_scrollSpeed);
-            m_scrollSpeed = ((diff).y);
+            m_scrollSpeed = diff.y;
         }
     }
 

@@ -87,9 +87,9 @@ public class CupCell : SpillzBaseBehaviour
             }
 
             var spawners = m_instantiatedCupRoot.GetComponentsInChildren<BallSpawner>();
-            foreach (var p in spawners)
+            foreach (var spawner in spawners)
             {
-                p.SetNumBalls(NUM_BALLS_PER_CUP_IN_FRONTEND);
+                spawner.SetNumBalls(NUM_BALLS_PER_CUP_IN_FRONTEND);
             }
 
             // Only the first spawner is exposed through GetSpawner. It stays null if the cup has

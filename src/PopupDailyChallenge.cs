@@ -7,8 +7,6 @@ public class PopUpDailyChallenge : PopupBase {
 
 	public const string PREFAB_NAME = "Prefabs/Popups/PopUpDailyChallenge";
 
-	public PopUpDailyChallenge() {
-	}
 	//-----------------------------------------------------------------------------
 	// Button Callbacks
 	//-----------------------------------------------------------------------------

@@ -22,9 +22,6 @@ public class PopupDailyChallengeHistory : PopupBase {
 	[SerializeField]
 	Text m_top1000;
 
-	public PopupDailyChallengeHistory() {
-	}
-
 	/// <summary>
 	/// Each saved statistic defaults to -1 when never stored, and -1 is shown as "-" rather than a
 	/// number.

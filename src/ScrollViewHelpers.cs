@@ -32,9 +32,8 @@ public class ScrollViewHelpers : MonoBehaviour
         m_scrollingToPos = false; //will remain false unless ScrollToPos is called again
       }
 
-      Vector2 _contentPos = m_scrollView.content.localPosition;
-      Vector2 _nextPos = Vector2.Lerp(m_scrollToStartPos,  m_scrollToEndPos, m_scrollToLerpTime);
-      m_scrollView.content.localPosition = _nextPos;
+      Vector2 nextPos = Vector2.Lerp(m_scrollToStartPos,  m_scrollToEndPos, m_scrollToLerpTime);
+      m_scrollView.content.localPosition = nextPos;
 
     }
   }

@@ -71,9 +71,9 @@ public class SettingsPopup : SpillzBaseBehaviour
 
         GenerateCrossPromotion();
 
-        foreach (var VARIABLE in transform.GetComponentsInChildren<Button>())
+        foreach (var button in transform.GetComponentsInChildren<Button>())
         {
-            print("   *Revive*   "+ VARIABLE.name + "    " +VARIABLE.transform.parent.name + "     "+VARIABLE.transform.parent.parent.name);
+            print("   *Revive*   "+ button.name + "    " +button.transform.parent.name + "     "+button.transform.parent.parent.name);
         }
         
         // GameObject.Find only returns active objects. Once a button has been hidden, a later open

@@ -42,8 +42,8 @@ public class ShapeMask : Core.Utils.BaseBehaviour
 
         // Needs m_mask and a sprite set before Awake; SetMask after Awake changes only the field
         // and never reaches the material.
-        float scaleX = (float)m_mask.width  / width;
-        float scaleY = (float)m_mask.height / height;
+        float scaleX = m_mask.width  / width;
+        float scaleY = m_mask.height / height;
 
         goalMat.SetTexture("_Mask", m_mask);
         goalMat.SetFloat("_FactorX", scaleX);

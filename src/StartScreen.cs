@@ -122,9 +122,9 @@ public class StartScreen : XPBarScreen
         }
 
         SetScoreAndCup();
-        MonoSingleton<AudioManager>.Instance.Play(SFX_FRONT_END_MUSIC, 1, 0, true, true);
-        // Pauses channel 3 while the menu music plays.
-        MonoSingleton<AudioManager>.Instance.PauseChannel(3);
+        MonoSingleton<AudioManager>.Instance.Play(SFX_FRONT_END_MUSIC, AudioChannels.music, 0, true, true);
+        // Pauses the gameplay channel while the menu music plays.
+        MonoSingleton<AudioManager>.Instance.PauseChannel(AudioChannels.gameplay);
 
         CheckNoAds(!MonoSingleton<ProductManager>.Instance.HasPurchasedNoAds());
 
@@ -188,20 +188,20 @@ public class StartScreen : XPBarScreen
 
     private void HandleShowRateApp()
     {
-        GameObject popup = Instantiate(m_ratePopUpPrefab) as GameObject;
+        GameObject popup = Instantiate(m_ratePopUpPrefab);
         popup.transform.SetParent(gameObject.transform, false);
     }
 
     public void SetScoreAndCup()
     {
         string cupID = SpillzSaveManager.Instance.GetActiveCup();
-        int cup = SpillzSaveManager.Instance.GetEndlessScore(cupID);
+        int bestScore = SpillzSaveManager.Instance.GetEndlessScore(cupID);
         // A score of 0 or less is shown as " -".
-        if(cup <= 0)
+        if(bestScore <= 0)
         {
             m_highScore.text = " -";
         }else{
-            m_highScore.text = cup.ToString();
+            m_highScore.text = bestScore.ToString();
         }
 
         SpillzInventoryItemAccessor cupAccessor = (SpillzInventoryItemAccessor) MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory(CUP_THEME_CATEGORY);

@@ -380,13 +380,13 @@ public class XPRewardScreen : UI.Screen
         param[2] = new Dispatcher.Param
         {
             name = "equip",
-            value = equip == true ? 1 : 0
+            value = equip ? 1 : 0
         };
 
         param[3] = new Dispatcher.Param
         {
             name = "later_shown",
-            value = wasLaterShown == true ? 1 : 0
+            value = wasLaterShown ? 1 : 0
         };
 
         string unlockOffered = "default";
@@ -427,7 +427,7 @@ public class XPRewardScreen : UI.Screen
         param[2] = new Dispatcher.Param
         {
             name = "equip",
-            value = equip == true ? 1 : 0
+            value = equip ? 1 : 0
         };
 
         string unlockOffered = "default";
@@ -517,8 +517,8 @@ public class XPRewardScreen : UI.Screen
             MonoSingleton<AudioManager>.Instance.PlayOneShot(AUDIO_EQUIP_PRESSED, (int)AudioManager.AudioIndex.SFX, 1f);
 
             bool hasPurchasedNoAds = MonoSingleton<ProductManager>.Instance.HasPurchasedNoAds();
-            // Compares the enum against 0, so any value other than NotReachable counts as online.
-            bool hasInternet = Application.internetReachability > 0;
+            // Any value other than NotReachable counts as online.
+            bool hasInternet = Application.internetReachability != NetworkReachability.NotReachable;
 
             // The video is asked for only if "later" was offered, so players shown no alternative
             // are never made to watch one.
