@@ -39,7 +39,7 @@ public class AdventureProgressServer : BaseServer
         cacheSearchCriteria.type = typeof(SpillzServerObjects.AdventureProgress);
         cacheSearchCriteria.fieldData.Add("cup_type", cup);
         cacheSearchCriteria.includeInServerResponse = false;
-        SpillzRequests.AdventureProgress.DownloadProgress(baseOptions, cup, cacheSearchCriteria, new Action<Hashtable>(GetAdventureDataFailedCallback), new Action<ResponseObjectHandler>(GetAdventureDataSuccessCallback), new Action<ResponseObjectHandler>(GetAdventureDataCacheSuccessCallback));
+        SpillzRequests.AdventureProgress.DownloadProgress(baseOptions, cup, cacheSearchCriteria, GetAdventureDataFailedCallback, GetAdventureDataSuccessCallback, GetAdventureDataCacheSuccessCallback);
     }
 
     public void GetAdventureDataSuccessCallback(ResponseObjectHandler objHandler)
@@ -64,7 +64,7 @@ public class AdventureProgressServer : BaseServer
         // against others.
         progress.updatedOn = MonoSingleton<Evrario.Server>.Instance.GetServerAdjustedEpochTimeMills();
 
-        SpillzRequests.AdventureProgress.UploadProgress(baseOptions, cup, progress, new Action<Hashtable>(UpdateAdventureDataFailedCallback), new Action<ResponseObjectHandler>(UpdateAdventureDataSuccessCallback), new Action<ResponseObjectHandler>(UpdateAdventureDataCacheSuccessCallback));
+        SpillzRequests.AdventureProgress.UploadProgress(baseOptions, cup, progress, UpdateAdventureDataFailedCallback, UpdateAdventureDataSuccessCallback, UpdateAdventureDataCacheSuccessCallback);
         // The cache is written to disk right after queueing, so the queued upload is kept on disk.
         MonoSingleton<Evrario.Server>.Instance.WriteOutCache();
     }
@@ -74,9 +74,7 @@ public class AdventureProgressServer : BaseServer
         GetPlayerProgressData(objHandler);
         // When the server reports a deleted dependent object, progress for that cup is downloaded
         // again to refresh the local state.
-        bool flag = objHandler.DeletedDependantObjectID != null;
-
-        if (flag)
+        if (objHandler.DeletedDependantObjectID != null)
         {
             SpillzServerObjects.AdventureProgress hitFromIndex = objHandler.GetHitFromIndex<SpillzServerObjects.AdventureProgress>(0);
             GetAdventureData(hitFromIndex.cupType);

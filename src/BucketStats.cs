@@ -34,7 +34,7 @@ public class BucketStats : BucketBase
         if (m_data != null && MonoSingleton<Evrario.Server>.Instance.IsNewVersion)
         {
             //If we're in a new version, set some values
-            SetValue(SESSIONS_PLAYED_THIS_VERSION, (object)0);
+            SetValue(SESSIONS_PLAYED_THIS_VERSION, 0);
         }
     }
 }

@@ -211,7 +211,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
     private void CalculateInitialOffset(int initialLevel, int initialChunk)
     {
         EvrarioObjects.GameSettings.XPSystemSettings xp = GameSettingsManager.Instance.GetGameSettings().xpSystemSettings;
-        // The literal 20 matches LEVELS_PER_CHUNK and gives the level's position within its chunk.
+        // The level's position within its chunk.
         int remainingLevelsInChunk = initialLevel % LEVELS_PER_CHUNK;
         // When the level is the first one of a chunk past chunk 0, the map is positioned at the
         // boundary between worlds.

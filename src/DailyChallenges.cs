@@ -116,12 +116,12 @@ public class DailyChallenges : MonoSingleton<DailyChallenges>, MenuObserver.IDel
     public int GetRank(float time, int numBalls, bool countTopRanks = true)
     {
        float totalPlayers     = GetTotalPlayers();       
-       float percenageOfRanks = (totalPlayers / 100.0f);
+       float percentageOfRanks = (totalPlayers / 100.0f);
 
        float rankUsingBalls = 100.0f - numBalls;   // full marks would rank number 1 -> no balls would rank 100
-       float rankScaler     = percenageOfRanks * ( time / MAX_TIME );
+       float rankScaler     = percentageOfRanks * ( time / MAX_TIME );
 
-       float rank = ( rankUsingBalls * percenageOfRanks ) + rankScaler;
+       float rank = ( rankUsingBalls * percentageOfRanks ) + rankScaler;
 
        //update best rank
        int bestRank = SaveDataManager.GetInt(BucketDailyChallenges.BEST_RANK, (int)totalPlayers);

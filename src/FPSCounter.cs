@@ -13,7 +13,7 @@ public class FPSCounter : MonoBehaviour
     private int m_counter;
 
     private int m_updateFrameCounter = 0;
-    private int DisplayEveryFrames = 6;
+    private int m_displayEveryFrames = 6;
 
     [SerializeField]
     TextMeshProUGUI m_fpsText;
@@ -50,7 +50,7 @@ public class FPSCounter : MonoBehaviour
 
         m_avgFPS = (m_avgFPS * (m_counter - 1) + fps) / m_counter;
         // The label updates once every seven OnGUI calls, which can run several times per frame.
-        if (m_updateFrameCounter < DisplayEveryFrames)
+        if (m_updateFrameCounter < m_displayEveryFrames)
         {
             m_updateFrameCounter++;
         }

@@ -34,8 +34,7 @@ public static class FacebookAuth
     }
 
     /// <summary>
-    /// Server status codes; LoginCheckErrorCode compares against the literal 401 rather than this
-    /// constant.
+    /// Server status codes; LoginCheckErrorCode merges the accounts on COULD_NOT_AUTHENTICATE.
     /// </summary>
     public const int USER_EXISTS_SERVER_CODE = 409;
 
@@ -46,7 +45,7 @@ public static class FacebookAuth
     private const string LINK_IMAGE = "Icon-Logout-Facebook";
 
     /// <summary>
-    /// Seconds in one day; UpdateFacebookData uses the same literal 86400 as its refresh interval.
+    /// Seconds in one day, the refresh interval of UpdateFacebookData.
     /// </summary>
     private const long DAY = 86400;
 
@@ -76,8 +75,7 @@ public static class FacebookAuth
         if (FB.IsInitialized)
         {
             AuthDetails authPlayer = SpillzServer.Instance.GetAuthPlayer();
-            bool flag = !string.IsNullOrEmpty(authPlayer.facebookAccessToken);
-            if (flag)
+            if (!string.IsNullOrEmpty(authPlayer.facebookAccessToken))
             {
                 Login(delegate
                 {
@@ -105,8 +103,7 @@ public static class FacebookAuth
     /// </summary>
     public static void CheckPublishPermissionsOrLogin(Action failCallback, Action<LoginType> sucessCallback, Action swapPopupCallback = null, bool silent = false)
     {
-        bool flag = !FacebookHelper.IsLoggedIn();
-        if (flag)
+        if (!FacebookHelper.IsLoggedIn())
         {
             Login(failCallback, delegate (LoginType type)
             {
@@ -130,8 +127,7 @@ public static class FacebookAuth
     /// </summary>
     public static void CheckReadPermissionsOrLogin(Action failCallback, Action<LoginType> sucessCallback, Action swapPopupCallback = null, bool silent = false)
     {
-        bool flag = !FacebookHelper.IsLoggedIn();
-        if (flag)
+        if (!FacebookHelper.IsLoggedIn())
         {
             List<string> permissions = GetReadPermissions();
             // Paired with RequestReceived in the login callback; both calls must stay balanced or
@@ -155,8 +151,7 @@ public static class FacebookAuth
     /// </summary>
     public static void AuthLoginCallback(ILoginResult result, Action failCallback, Action<LoginType> sucessCallback, Action swapPopupCallback = null, bool silent = false)
     {
-        bool flag = result.Error == null && !result.Cancelled;
-        if (flag)
+        if (result.Error == null && !result.Cancelled)
         {
             ProceedToAuthenticate(result, failCallback, delegate (LoginType type)
             {
@@ -193,8 +188,7 @@ public static class FacebookAuth
         {
             FB.LogInWithPublishPermissions(permissions, delegate (ILoginResult result)
             {
-                bool flag = result.Error == null && !result.Cancelled;
-                if (flag)
+                if (result.Error == null && !result.Cancelled)
                 {
                     sucessCallback(LoginType.PERMISSION_ADD);
                 }
@@ -224,8 +218,7 @@ public static class FacebookAuth
         {
             FB.LogInWithReadPermissions(permissions, delegate (ILoginResult result)
             {
-                bool flag = result.Error == null && !result.Cancelled;
-                if (flag)
+                if (result.Error == null && !result.Cancelled)
                 {
                     sucessCallback(LoginType.PERMISSION_ADD);
                 }
@@ -260,8 +253,8 @@ public static class FacebookAuth
         FB.API("/me?fields=token_for_business", HttpMethod.GET, delegate (IGraphResult graphResult)
         {
             // A failed graph call, or one without the key, logs out and fails, as a backend error does.
-            bool flag = string.IsNullOrEmpty(graphResult.Error) && !graphResult.Cancelled && graphResult.ResultDictionary.Contains("token_for_business");
-            if (!flag)
+            bool hasBusinessToken = string.IsNullOrEmpty(graphResult.Error) && !graphResult.Cancelled && graphResult.ResultDictionary.Contains("token_for_business");
+            if (!hasBusinessToken)
             {
                 FB.LogOut();
                 failCallback();
@@ -299,11 +292,9 @@ public static class FacebookAuth
     {
         EvrarioObjects.Player hitFromIndex = responseHandler.GetHitFromIndex<EvrarioObjects.Player>(0);
         EvrarioObjects.Player player = MonoSingleton<PlayerHandler>.Instance.GetPlayer();
-        bool flag = hitFromIndex.objectID != player.objectID;
-        if (flag)
+        if (hitFromIndex.objectID != player.objectID)
         {
-            bool flag2 = silent;
-            if (flag2)
+            if (silent)
             {
                 // A silent login swaps without asking and reports SILENT_SWAP. The interactive
                 // path reports no success, because the popup decides.
@@ -335,14 +326,11 @@ public static class FacebookAuth
     private static void SwapAccount(ResponseObjectHandler responseHandler)
     {
         SpillzServer.Instance.AuthDetails.SaveAuth(responseHandler);
-        PlayerHandler instance = MonoSingleton<PlayerHandler>.Instance;
-        instance.SetPlayer(responseHandler.GetHitFromIndex<EvrarioObjects.Player>(0));
-        FullScreenLoading instance2 = MonoSingleton<FullScreenLoading>.Instance;
-        instance2.RequestSent();
+        MonoSingleton<PlayerHandler>.Instance.SetPlayer(responseHandler.GetHitFromIndex<EvrarioObjects.Player>(0));
+        MonoSingleton<FullScreenLoading>.Instance.RequestSent();
         SpillzSaveManager.Instance.LoadFromServer(delegate
         {
-            FullScreenLoading instance3 = MonoSingleton<FullScreenLoading>.Instance;
-            instance3.RequestReceived();
+            MonoSingleton<FullScreenLoading>.Instance.RequestReceived();
             SpillzServer.Instance.NukeLocalCache();
             GeneralEvents.SendFacebookAccountSwappedEvent();
         });
@@ -354,21 +342,18 @@ public static class FacebookAuth
         // A 401 means no backend account is linked to this social account yet, so the current
         // player is updated with the social identity, which is a merge. Any other error logs out
         // and fails.
-        bool flag = error.ContainsKey("code") && (int)error["code"] == 401;
-        if (flag)
+        if (error.ContainsKey(CODE) && (int)error[CODE] == COULD_NOT_AUTHENTICATE)
         {
             string fbUserId = accessToken.UserId;
             string fbToken = accessToken.TokenString;
             FB.API("/me?fields=first_name,last_name,email,age_range", HttpMethod.GET, delegate (IGraphResult graphResult)
             {
-                bool flag2 = string.IsNullOrEmpty(graphResult.Error) && !graphResult.Cancelled;
-                if (flag2)
+                if (string.IsNullOrEmpty(graphResult.Error) && !graphResult.Cancelled)
                 {
                     // Throws if either name field is missing from the result, because the cast
                     // value would be null.
                     string name = (string)graphResult.ResultDictionary["first_name"] + " " + (string)graphResult.ResultDictionary["last_name"];
-                    string fbToken2 = fbToken;
-                    EvrarioRequests.Users.UpdateOptions options = new EvrarioRequests.Users.UpdateOptions(null, fbToken2, fbBusinessId, name, fbUserId, null);
+                    EvrarioRequests.Users.UpdateOptions options = new EvrarioRequests.Users.UpdateOptions(null, fbToken, fbBusinessId, name, fbUserId, null);
                     UpdatePlayer(options, failCallback, successCallback, silent);
                 }
                 else
@@ -415,31 +400,31 @@ public static class FacebookAuth
         FacebookHelper.GetAppRequests(delegate (IGraphResult result)
         {
             // A failed request, or one without a "data" list, leaves nothing to delete.
-            bool flag = string.IsNullOrEmpty(result.Error) && result.ResultDictionary.Contains("data");
-            if (!flag)
+            bool hasData = string.IsNullOrEmpty(result.Error) && result.ResultDictionary.Contains("data");
+            if (!hasData)
             {
                 return;
             }
-            List<object> list = result.ResultDictionary["data"] as List<object>;
-            List<string> list2 = new List<string>();
-            List<string> list3 = new List<string>();
-            for (int i = 0; i < list.Count; i++)
+            List<object> data = result.ResultDictionary["data"] as List<object>;
+            List<string> appRequestIds = new List<string>();
+            List<string> requestIds = new List<string>();
+            for (int i = 0; i < data.Count; i++)
             {
-                Dictionary<string, object> dictionary = list[i] as Dictionary<string, object>;
-                string text = dictionary["id"] as string;
-                string text2 = text.Split('_')[0];
+                Dictionary<string, object> appRequest = data[i] as Dictionary<string, object>;
+                string appRequestId = appRequest["id"] as string;
+                string requestId = appRequestId.Split('_')[0];
 
-                list3.Add(text2);
-                list2.Add(text);
+                requestIds.Add(requestId);
+                appRequestIds.Add(appRequestId);
             }
 
-            if (list3.Count > 0)
+            if (requestIds.Count > 0)
             {
-                DeleteAppRequests(list2);
+                DeleteAppRequests(appRequestIds);
             }
-            else if (list2.Count > 0)
+            else if (appRequestIds.Count > 0)
             {
-                DeleteAppRequests(list2);
+                DeleteAppRequests(appRequestIds);
             }
         }, null);
     }
@@ -458,8 +443,7 @@ public static class FacebookAuth
     /// </summary>
     private static void SwapAccountResponse(int button, ResponseObjectHandler responseHandler)
     {
-        bool flag = button == 0;
-        if (flag)
+        if (button == 0)
         {
             SwapAccount(responseHandler);
             SaveFacebookToken(AccessToken.CurrentAccessToken.UserId, null);
@@ -472,18 +456,18 @@ public static class FacebookAuth
 
     private static void SwapAccountPopup(ResponseObjectHandler responseHandler)
     {
-        string arg = TextManager.Get("FacebookConnect.Swap");
-        string arg2 = TextManager.Get("FacebookConnect.Swap2");
+        string title = TextManager.Get("FacebookConnect.Swap");
+        string message = TextManager.Get("FacebookConnect.Swap2");
         UI.Screen currentScreen = MonoSingleton<ScreenManager>.Instance.GetCurrentScreen();
-        Canvas componentInChildren = currentScreen.GetComponentInChildren<Canvas>();
+        Canvas canvas = currentScreen.GetComponentInChildren<Canvas>();
         // The popup parent is the screen's Canvas when there is one, and the screen itself
         // otherwise.
-        Transform transform = (!(componentInChildren != null)) ? currentScreen.transform : componentInChildren.transform;
+        Transform parent = (canvas == null) ? currentScreen.transform : canvas.transform;
         PopupYesNo popupYesNo = PopupBase.ShowPopup<PopupYesNo>("Prefabs/PopUps/PopupYesNo", delegate (int button)
         {
             SwapAccountResponse(button, responseHandler);
         });
-        popupYesNo.Init(arg, arg2, null, null);
+        popupYesNo.Init(title, message, null, null);
     }
 
     private static void SucessLinkPopup()
@@ -492,8 +476,7 @@ public static class FacebookAuth
 
     private static void GrabPhotoDecission(int buttonIndex)
     {
-        bool flag = buttonIndex == 0;
-        if (flag)
+        if (buttonIndex == 0)
         {
             GrabFacebookPhoto(null, null, null);
             GrabFacebookCover(null, null, null);
@@ -524,23 +507,22 @@ public static class FacebookAuth
     {
         if (FB.IsLoggedIn)
         {
-            long @long = SaveDataManager.GetLong("fb_last_info_update_stamp", 0L);
-            long num = Date.GetEpochTimeSeconds() - @long;
-            if (num >= 86400L)
+            long lastUpdateStamp = SaveDataManager.GetLong("fb_last_info_update_stamp", 0L);
+            long secondsSinceUpdate = Date.GetEpochTimeSeconds() - lastUpdateStamp;
+            if (secondsSinceUpdate >= DAY)
             {
                 FB.API("/me?fields=token_for_business", HttpMethod.GET, delegate (IGraphResult graphResult)
                 {
                     // A failed request writes no stamp, so the refresh is tried again at the next start.
-                    bool flag = string.IsNullOrEmpty(graphResult.Error) && graphResult.ResultDictionary.Contains("token_for_business");
-                    if (!flag)
+                    bool hasBusinessToken = string.IsNullOrEmpty(graphResult.Error) && graphResult.ResultDictionary.Contains("token_for_business");
+                    if (!hasBusinessToken)
                     {
                         return;
                     }
                     string fbBusinessId = graphResult.ResultDictionary["token_for_business"] as string;
                     AccessToken currentAccessToken = AccessToken.CurrentAccessToken;
                     string userId = currentAccessToken.UserId;
-                    string tokenString = currentAccessToken.TokenString;
-                    string fbToken = tokenString;
+                    string fbToken = currentAccessToken.TokenString;
                     EvrarioRequests.Users.UpdateOptions options = new EvrarioRequests.Users.UpdateOptions(null, fbToken, fbBusinessId, null, userId, null);
                     EvrarioRequests.Users.UpdateUser(options, null, null, null);
                     // The stamp is set without waiting for the update's outcome, so a failed

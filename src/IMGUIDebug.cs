@@ -8,8 +8,8 @@ public class IMGUIDebug : Core.Utils.BaseBehaviour
 	/// Entry 0 always holds Unity's own log output, and m_logContents stays index-aligned with
 	/// m_logNames.
 	/// </summary>
-	System.Collections.Generic.List<string> m_logNames = new System.Collections.Generic.List<string>(){"UNITY"};
-	System.Collections.Generic.List<string> m_logContents = new System.Collections.Generic.List<string>(){string.Empty};
+	List<string> m_logNames = new List<string>(){"UNITY"};
+	List<string> m_logContents = new List<string>(){string.Empty};
 	bool m_display;
 	bool m_started;
 	int m_indexToShow = -1;
@@ -77,7 +77,7 @@ public class IMGUIDebug : Core.Utils.BaseBehaviour
 		GUILayout.FlexibleSpace();
 		GUILayout.Space(Screen.width - TOGGLE_WIDTH);
 		
-		if(GUILayout.Button(string.Empty, GUILayout.Width(25)))
+		if(GUILayout.Button(string.Empty, GUILayout.Width(TOGGLE_WIDTH)))
 		{
 			m_display = !m_display;
 			

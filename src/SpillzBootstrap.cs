@@ -153,11 +153,11 @@ public class SpillzBootstrap : MonoSingleton<SpillzBootstrap>
 
         ChallengesDataManager.Instance.Touch ();
 
-        int sessions_played = SaveDataManager.GetInt ("sessions_played", 0);
-        SaveDataManager.SetInt ("sessions_played", sessions_played + 1);
+        int sessionsPlayed = SaveDataManager.GetInt ("sessions_played", 0);
+        SaveDataManager.SetInt ("sessions_played", sessionsPlayed + 1);
 
-        int sessions_played_this_version = SaveDataManager.GetInt ("sessions_played_this_version", 0);
-        SaveDataManager.SetInt ("sessions_played_this_version", sessions_played_this_version + 1);
+        int sessionsPlayedThisVersion = SaveDataManager.GetInt ("sessions_played_this_version", 0);
+        SaveDataManager.SetInt ("sessions_played_this_version", sessionsPlayedThisVersion + 1);
 
         GDPRManager.Instance.SetGDPRData(m_gdprData);
         GDPRManager.Instance.CheckGPDR();

@@ -84,8 +84,8 @@ public class SplashScreen : UI.Screen
             }
             else{
                 GameplayScreen gameplayScreen = (GameplayScreen)MonoSingleton<ScreenManager>.Instance.PushScreen(m_gameplayScreen);
-                Arena level = MonoSingleton<LevelManager>.Instance.LoadTutorialLevel();
-                gameplayScreen.Configure(level, false, false, false, false);
+                Arena arena = MonoSingleton<LevelManager>.Instance.LoadTutorialLevel();
+                gameplayScreen.Configure(arena, false, false, false, false);
             }
         }
     }

@@ -400,7 +400,7 @@ namespace Core.Ads
 
 			m_adStarted = false;
 			AudioManager.Instance.SetAudioEnable(m_wasAudioEnabled);
-			AudioManager.Instance.UnpauseChannel(1);
+			AudioManager.Instance.UnpauseChannel(AudioChannels.music);
 		}
 
 		/// <summary>

@@ -7,7 +7,7 @@ namespace Core.Utils
     public class AndroidNativeShare
     {
         private static AndroidJavaClass s_androidCls;
-        private static Action<Hashtable> up;
+        private static Action<Hashtable> s_callback;
         
         private static void CreateNativeClass()
         {
@@ -17,8 +17,8 @@ namespace Core.Utils
 
         public static void PostUrl(string url, string message)
         {
-            string _objName = CommonInit();
-            s_androidCls.CallStatic("PostURL", _objName, url);
+            string objName = CommonInit();
+            s_androidCls.CallStatic("PostURL", objName, url);
         }
 
         public static void PostImage(string url, byte[] encJpgImage)
@@ -28,8 +28,8 @@ namespace Core.Utils
             System.IO.File.WriteAllBytes(path, encJpgImage);
             
             //call android function to share the image
-            string _objName = CommonInit();
-            s_androidCls.CallStatic("PostImage", _objName, url, path);
+            string objName = CommonInit();
+            s_androidCls.CallStatic("PostImage", objName, url, path);
         }
 
         private static string CommonInit()
@@ -37,15 +37,14 @@ namespace Core.Utils
             CreateNativeClass();
 
             // Created once and reused, so every share gets the same callback.
-            if (up == null) //doesn't care the contents within callback
-                up = args =>
+            if (s_callback == null) //doesn't care the contents within callback
+                s_callback = args =>
                 {
                 };
 
             // The native side is given only the delegate object's name, so the plugin presumably
             // reports back by that name; the lambda ignores whatever arrives.
-            string _objName = NativeDelegate.CreateNativeDelegate(up).name;
-            return _objName;
+            return NativeDelegate.CreateNativeDelegate(s_callback).name;
         }
     }
 }

@@ -4,8 +4,7 @@ namespace Core.Utils
     {
         public static string GetApplicationVersion()
         {
-            string applicationVersion = "1.1.8.3542";
-            return applicationVersion;
+            return "1.1.8.3542";
         }
 
         /// <summary>

@@ -34,8 +34,8 @@ namespace Core.Utils
                 s_deviceType = PlayerPrefs.GetInt(KEY_TYPE, NOTCALCULATED);
                 if (s_deviceType != NOTCALCULATED)
                 {
-                    GameSettings GameSettings = MonoSingleton<GameSettingsManager>.Instance.GetGameSettings();
-                    int threshold = GameSettings.slowDeviceCheckSettings.slowDeviceFrameThreshold;
+                    GameSettings gameSettings = MonoSingleton<GameSettingsManager>.Instance.GetGameSettings();
+                    int threshold = gameSettings.slowDeviceCheckSettings.slowDeviceFrameThreshold;
                     // The threshold saved with the result is compared with the current setting. If
                     // the setting has changed since, the stored result is stale and the check is
                     // needed again.
@@ -71,9 +71,9 @@ namespace Core.Utils
 
         static System.Collections.IEnumerator Update()
         {
-            GameSettings GameSettings = MonoSingleton<GameSettingsManager>.Instance.GetGameSettings();
-            int threshold = GameSettings.slowDeviceCheckSettings.slowDeviceFrameThreshold;
-            int count = GameSettings.slowDeviceCheckSettings.slowDeviceFrameCountTest;
+            GameSettings gameSettings = MonoSingleton<GameSettingsManager>.Instance.GetGameSettings();
+            int threshold = gameSettings.slowDeviceCheckSettings.slowDeviceFrameThreshold;
+            int count = gameSettings.slowDeviceCheckSettings.slowDeviceFrameCountTest;
 
             for (int frame = 1; frame <= count; frame++)
             {
