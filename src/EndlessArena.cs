@@ -212,7 +212,7 @@ public class EndlessArena : Arena
         // The comparer sorts milestones from highest to lowest, so GenerateBlock can stop at the
         // first milestone the distance has reached. It never returns 0, so equal milestones keep
         // no fixed order.
-        Array.Sort<SpillzServerObjects.SpillzGameSettings.EndlessSettings.MilestoneDifficulty>(m_gameSettings.endlessSettings.difficulties,
+        Array.Sort(m_gameSettings.endlessSettings.difficulties,
             (x, y) => x.milestone < y.milestone ? 1 : -1);
     }
 
